@@ -37,6 +37,9 @@ namespace UnityEngine
     public class Material : Object
     {
         public Color color { get; set; } = Color.white;
+        readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
+        public void SetColor(string name, Color value) { colors[name] = value; if (name == "_Color") color = value; }
+        public Color GetColor(string name) => colors.TryGetValue(name, out var c) ? c : Color.white;
     }
 
     public class Renderer : Component

@@ -197,11 +197,27 @@ namespace UnityEngine
             assets[path] = asset;
         }
 
+        static readonly Dictionary<string, Func<string, Object>> folders = new Dictionary<string, Func<string, Object>>();
+
+        /// <summary>Registers how every asset of a folder (such as the placeholder prefabs of "Unidades") is made from its name.</summary>
+        public static void AddFolder(string folder, Func<string, Object> placeholder) => folders[folder] = placeholder;
+
         public static Object Load(string path) => Load(path, typeof(Object));
         public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
         public static Object Load(string path, Type type)
         {
             if (assets.TryGetValue(path, out var asset) && type.IsInstanceOfType(asset)) return asset;
+            int slash = path.LastIndexOf('/');
+            if (slash > 0 && folders.TryGetValue(path.Substring(0, slash), out var make))
+            {
+                bool building = Engine.BuildingAssets;
+                Engine.BuildingAssets = true;
+                try { asset = make(path.Substring(slash + 1)); }
+                finally { Engine.BuildingAssets = building; }
+                asset.name = path.Substring(slash + 1);
+                Add(path, asset);
+                if (type.IsInstanceOfType(asset)) return asset;
+            }
             System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(type.TypeHandle);
             var dir = Path.Combine(Root, Path.GetDirectoryName(path) ?? "");
             if (!Directory.Exists(dir)) return null;
@@ -219,10 +235,20 @@ namespace UnityEngine
             assets.Where(a => a.Key.StartsWith(path)).Select(a => a.Value).OfType<T>().ToArray();
     }
 
-    public class GUIStyle { }
+    public class GUIStyle
+    {
+        public int fontSize { get; set; }
+    }
+
+    public class GUISkin
+    {
+        public GUIStyle label { get; } = new GUIStyle();
+    }
 
     public static class GUI
     {
+        public static GUISkin skin { get; } = new GUISkin();
+        public static Color contentColor { get; set; } = Color.white;
         public static void Label(Rect position, string text) { }
         public static void Label(Rect position, string text, GUIStyle style) { }
     }
