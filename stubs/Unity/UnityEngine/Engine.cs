@@ -116,8 +116,15 @@ namespace UnityEngine
             var c = (Component)Activator.CreateInstance(type, true);
             c.go = go;
             go.components.Add(c);
-            if (!go.isAsset && go.activeInHierarchy) Awaken(c);
+            if (!go.isAsset && go.activeInHierarchy && !SceneManager.building) Awaken(c);
             return c;
+        }
+
+        /// <summary>After a scene is built, with its serialized fields set, every component gets Awake and OnEnable.</summary>
+        internal static void AwakenScene()
+        {
+            foreach (var go in Objects.Where(g => g.activeInHierarchy).ToList())
+                foreach (var c in go.components.ToList()) if (!c.destroyed) Awaken(c);
         }
 
         static void Awaken(Component c)

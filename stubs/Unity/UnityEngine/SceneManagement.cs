@@ -22,6 +22,7 @@ namespace UnityEngine.SceneManagement
         static readonly List<(string name, Action build)> scenes = new List<(string, Action)>();
         static Scene active;
         static (int index, AsyncOperation op)? pending;
+        internal static bool building;
 
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
         public static int sceneCountInBuildSettings => scenes.Count;
@@ -57,7 +58,10 @@ namespace UnityEngine.SceneManagement
             pending = null;
             Engine.DestroySceneObjects();
             active = new Scene(scenes[index].name, index);
-            scenes[index].build();
+            building = true;
+            try { scenes[index].build(); }
+            finally { building = false; }
+            Engine.AwakenScene();
             sceneLoaded?.Invoke(active, LoadSceneMode.Single);
             op.Complete();
         }
