@@ -19,8 +19,4 @@ public static partial class Scenes
         new GameObject("Managers").AddComponent<SettingsManager>();
         new GameObject("LoadMainMenu").AddComponent<LoadMainMenu>();
     }
-
-    static void MainMenu()
-    {
-    }
 }
