@@ -49,6 +49,7 @@ namespace UnityEngine.Localization.Settings
         }
 
         public event Action<Locale> OnSelectedLocaleChanged;
+        internal void Reset() { selected = null; OnSelectedLocaleChanged = null; }
         public static event Action<Locale> SelectedLocaleChanged
         {
             add => Instance.OnSelectedLocaleChanged += value;

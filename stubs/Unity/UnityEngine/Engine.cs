@@ -83,6 +83,8 @@ namespace UnityEngine
             Input.EndFrame();
             SceneManager.Reset();
             PlayerPrefs.Reload();
+            Localization.Settings.LocalizationSettings.Instance.Reset();
+            Unity.Services.Core.UnityServices.Reset();
         }
 
         static List<Behaviour> Behaviours() =>
