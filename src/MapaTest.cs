@@ -1,6 +1,7 @@
 using Hexamap;
 using UnityEngine;
 using UnityEngine.Tilemaps;
+using Tile = UnityEngine.Tilemaps.Tile;
 
 public partial class MapaTest : MonoBehaviour
 {
