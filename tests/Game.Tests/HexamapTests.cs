@@ -1,0 +1,106 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Hexamap;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class HexamapTests
+    {
+        static List<SettingsBiome> Biomes() => new List<SettingsBiome>
+        {
+            new SettingsBiome("a", "HUMEDO", 450, new List<SettingsLandform>
+            {
+                new SettingsLandform(typeof(LandformForest), 15, 0, 5),
+                new SettingsLandform(typeof(LandformMountains), 10, 0, 10),
+                new SettingsLandform(typeof(LandformPlain)),
+                new SettingsLandform(typeof(LandformRiverCoasts), 0, 2, 1),
+                new SettingsLandform(typeof(LandformFarm), 0, 6, 20),
+            }),
+            new SettingsBiome("b", "DESIERTO", 250, new List<SettingsLandform>
+            {
+                new SettingsLandform(typeof(LandformMountains), 7, 0, 5),
+                new SettingsLandform(typeof(LandformPlain)),
+                new SettingsLandform(typeof(LandformOasis), 0, 12, 10),
+                new SettingsLandform(typeof(LandformSalt), 0, 3, 15),
+            }),
+        };
+
+        static Map Generate(Type shape, int seed, List<SettingsBiome> biomes)
+        {
+            var settings = new SettingsMap(seed, shape, 2, biomes);
+            var map = (Map)Activator.CreateInstance(settings.Shape, settings);
+            map.Generate();
+            return map;
+        }
+
+        static string Layout(Map map) =>
+            string.Join(";", map.Tiles.Select(t => t.Coords + t.Biome.Name + t.Landform.GetType().Name));
+
+        [Theory]
+        [InlineData(typeof(MapRectangular))]
+        [InlineData(typeof(MapHexagonal))]
+        [InlineData(typeof(MapRandom))]
+        [InlineData(typeof(MapNilo))]
+        [InlineData(typeof(MapCuadradoCosta))]
+        [InlineData(typeof(MapCuadradoCostaOld))]
+        public void EveryShapeGivesEveryTileABiomeAndLandformAndRepeatsFromItsSeed(Type shape)
+        {
+            var settings = new SettingsMap(0, shape, 2, Biomes());
+            var map = (Map)Activator.CreateInstance(shape, settings);
+            map.Generate();
+
+            Assert.NotEqual(0, settings.Seed);
+            Assert.All(map.Tiles, t => Assert.NotNull(t.Landform));
+            Assert.Contains(map.Tiles, t => t.Biome.Name == "__WORLDLIMITS__");
+            Assert.Contains(map.Tiles, t => t.Biome.Name == "HUMEDO");
+            Assert.Contains(map.Tiles, t => t.Biome.Name == "DESIERTO");
+            // Land is wrapped in world limits, so its tiles have all six neighbours.
+            Assert.All(map.Tiles.Where(t => t.Biome.Name != "__WORLDLIMITS__"), t => Assert.Equal(6, t.Neighbours.Count));
+            Assert.Equal(Layout(map), Layout(Generate(shape, settings.Seed, Biomes())));
+        }
+
+        [Fact]
+        public void NeighboursAndDistanceFollowTheTilemapLayout()
+        {
+            // The scenario maps draw Coords (X, Y) on cell (X even ? Y : Y - 1, X), rows odd shifted right.
+            (int, int) Cell(Coords c) => (c.X % 2 == 0 ? c.Y : c.Y - 1, c.X);
+            for (int x = -3; x <= 3; x++)
+                for (int y = -3; y <= 3; y++)
+                {
+                    var c = new Coords(x, y);
+                    var (cx, cy) = Cell(c);
+                    int d = cy % 2 == 0 ? -1 : 0;
+                    var expected = new[] { (cx + d, cy + 1), (cx + d + 1, cy + 1), (cx + 1, cy), (cx - 1, cy), (cx + d, cy - 1), (cx + d + 1, cy - 1) };
+                    Assert.Equal(expected.OrderBy(v => v), c.getNeighbours().Select(Cell).OrderBy(v => v));
+                    Assert.All(c.getNeighbours(), n => Assert.Equal(1, c.GetDistanceFromCoords(n)));
+                    Assert.Equal(Cell(c.GetNeighbour(CompassPoint.N)), (cx + 1, cy));
+                }
+
+            var origin = new Coords(1, 0);
+            Assert.Equal(new[] { 1, 7, 19 }, new[] { 0, 1, 2 }.Select(r => Coords.Expand(origin, r).Count()));
+            Assert.Equal(5, origin.GetDistanceFromCoords(new Coords(1, 5)));
+            Assert.Equal(4, origin.GetDistanceFromCoords(new Coords(5, 0)));
+            Assert.Equal(6, origin.GetDistanceFromCoords(new Coords(5, -4)));
+            Assert.Equal(origin.GetDistanceFromCoords(new Coords(-3, 3)), new Coords(-3, 3).GetDistanceFromCoords(origin));
+        }
+
+        [Fact]
+        public void LandformsTakeTheirShareOrQuantityAndTheRestIsPlain()
+        {
+            var map = Generate(typeof(MapRectangular), 1234, Biomes());
+            var desert = map.Tiles.Where(t => t.Biome.Name == "DESIERTO").ToList();
+            int Count(Type type) => desert.Count(t => t.Landform.GetType() == type);
+
+            Assert.Equal((int)Math.Round(desert.Count * 0.07), Count(typeof(LandformMountains)));
+            Assert.Equal(12, Count(typeof(LandformOasis)));
+            Assert.Equal(3, Count(typeof(LandformSalt)));
+            Assert.Equal(desert.Count - Count(typeof(LandformMountains)) - 15, Count(typeof(LandformPlain)));
+            // Spread points keep 1% of the free cells apart.
+            var oases = desert.Where(t => t.Landform is LandformOasis).Select(t => t.Coords).ToList();
+            int spacing = (int)Math.Ceiling((desert.Count - Count(typeof(LandformMountains))) * 0.01f);
+            Assert.All(oases, a => Assert.All(oases.Where(b => !b.Equals(a)), b => Assert.True(a.GetDistanceFromCoords(b) >= spacing)));
+        }
+    }
+}
