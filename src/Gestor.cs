@@ -17,6 +17,7 @@ using System.Threading.Tasks;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using Grid = UnityEngine.Grid;
+using Component = UnityEngine.Component;
 
 public class Gestor : MonoBehaviour, INotifyPropertyChanged
 {

@@ -6,6 +6,14 @@ using UnityEngine;
 [Serializable]
 public class Jugador : INetworkSerializable
 {
+    // Player colours, 0 to 5 in seat order (GameUtilities.GetColorForPlayer).
+    public const int JugadorUno = 0;
+    public const int JugadorDos = 1;
+    public const int JugadorTres = 2;
+    public const int JugadorCuatro = 3;
+    public const int JugadorCinco = 4;
+    public const int JugadorSeis = 5;
+
     public int colorJugador;
     public int bandoJugador;
     public int puntosJugador;

@@ -261,7 +261,7 @@ public class MultiplayerManager : NetworkBehaviour
     [ClientRpc]
     internal void SetPlayerAsIAFromClientIdClientRpc(ulong obj)
     {       
-        ushort playerConverted = Gestor.SetPlayerAsIAFromClientId(obj);
+        short playerConverted = Gestor.SetPlayerAsIAFromClientId(obj);
 
         ClientDisconnected?.Invoke(playerConverted);
     }

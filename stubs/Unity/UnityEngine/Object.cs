@@ -106,6 +106,10 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) =>
             transform.SelfAndDescendants().Where(t => includeInactive || t.gameObject.activeInHierarchy)
                 .SelectMany(t => t.gameObject.components.OfType<T>()).ToArray();
+        public Component GetComponentInChildren(Type type) => GetComponentsInChildren(type).FirstOrDefault();
+        public Component[] GetComponentsInChildren(Type type) =>
+            transform.SelfAndDescendants().Where(t => t.gameObject.activeInHierarchy)
+                .SelectMany(t => t.gameObject.components.Where(type.IsInstanceOfType)).ToArray();
         public T GetComponentInParent<T>()
         {
             for (var t = transform; t != null; t = t.parent)
@@ -147,6 +151,8 @@ namespace UnityEngine
         public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
+        public Component GetComponentInChildren(Type type) => go.GetComponentInChildren(type);
+        public Component[] GetComponentsInChildren(Type type) => go.GetComponentsInChildren(type);
     }
 
     public class Behaviour : Component
