@@ -17,6 +17,7 @@ public static partial class Scenes
             return;
         SceneManager.AddScene("Boot", Boot);
         SceneManager.AddScene("Main Menu", MainMenu);
+        RegisterScenarios();
         SceneManager.AddScene("MapaTest", MapaTestScene);
         SceneManager.AddScene("GestorTilesTest", GestorTilesTestScene);
         RegisterPrefabs();
@@ -34,7 +35,7 @@ public static partial class Scenes
             ? new GameObject(name, typeof(SpriteRenderer), typeof(Animator), typeof(UnidadTest))
             : new GameObject(name, typeof(SpriteRenderer), typeof(Animator), typeof(Unidad)) { tag = "Unidades" });
         Resources.AddFolder("Seleccion", name => new GameObject(name, typeof(SpriteRenderer)));
-        Resources.AddFolder("Estandartes", name => new GameObject(name, typeof(SpriteRenderer), typeof(Animator)));
+        Resources.AddFolder("Estandartes", name => new GameObject(name, typeof(SpriteRenderer), typeof(Animator)) { tag = "Elementos" });
         Resources.AddFolder("Menhires", name => new GameObject(name, typeof(SpriteRenderer)) { tag = "Elementos" });
         Resources.AddFolder("Caminos", name => new GameObject(name, typeof(SpriteRenderer)));
     }

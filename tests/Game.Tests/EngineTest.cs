@@ -31,8 +31,9 @@ namespace Game.Tests
         {
             Application.logMessageReceived -= OnLog;
             Engine.Reset();
-            if (Directory.Exists(DataPath))
-                Directory.Delete(DataPath, true);
+            // An autosave may still be writing on its worker thread; the folder is then left to the system.
+            try { Directory.Delete(DataPath, true); }
+            catch (IOException) { }
         }
     }
 }

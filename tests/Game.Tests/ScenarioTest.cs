@@ -1,0 +1,80 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.Tilemaps;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Base of the tests that play a scenario scene: the scene is loaded as the New Game screen leaves it, and every
+    /// message Gestor shows is closed at once, as a player closing the pop-up would.
+    /// </summary>
+    public abstract class ScenarioTest : EngineTest
+    {
+        protected readonly List<string> Messages = new List<string>();
+        protected Gestor Gestor;
+
+        protected ScenarioTest()
+        {
+            Time.captureDeltaTime = 1f;
+            SavedGame.current = null;
+            SettingsManager.Instance.SetSaveFolder(System.IO.Path.Combine(DataPath, "Saves"));
+            SettingsManager.Instance.ApplyAndSaveChanges();
+        }
+
+        protected Gestor Load(string scene)
+        {
+            SceneManager.sceneLoaded += OnSceneLoaded;
+            SceneManager.LoadScene(scene);
+            Engine.Step();
+            SceneManager.sceneLoaded -= OnSceneLoaded;
+            // The player does not scroll by resting the pointer at the screen's edge.
+            Object.FindObjectOfType<Camara>().anchuraBordeScroll = 0;
+            return Gestor;
+        }
+
+        protected Gestor Play(Scenario scenario, int players)
+        {
+            Scenes.MapCreationInfo.Scenario = scenario;
+            Scenes.MapCreationInfo.Players = players;
+            return Load(scenario.ToString());
+        }
+
+        void OnSceneLoaded(Scene scene, LoadSceneMode mode)
+        {
+            Gestor = Object.FindObjectOfType<Gestor>();
+            Gestor.ShowMessage += (text, player, persistent, closed) => { Messages.Add(text); closed?.Invoke(); };
+        }
+
+        protected Jugador Human => Gestor.jugadores[Gestor.miJugador];
+
+        /// <summary>The cells the human may take now.</summary>
+        protected List<Vector3Int> Playable() =>
+            Object.FindObjectsOfType<Tilemap>().Single(t => t.name == "TilemapTierra").Cells
+                .Where(c => Gestor.mapa.esOcupable(c, Gestor.Turno, Gestor.AccionesTurnoActual, Human.bandoJugador)).ToList();
+
+        /// <summary>Clicks a cell with the left button, through the camera and the grid.</summary>
+        protected void Click(Vector3Int cell)
+        {
+            Input.Click(0, Camera.main.WorldToScreenPoint(Gestor.grid.CellToWorld(cell)));
+            Engine.Step();
+        }
+
+        /// <summary>Plays to the end: the human takes the first playable cell on each of its turns.</summary>
+        protected bool PlayToTheEnd() => PlayUntil(() => Gestor.finalPartida);
+
+        /// <summary>Plays, the human taking the first playable cell on each of its turns, until <paramref name="done"/>.</summary>
+        protected bool PlayUntil(System.Func<bool> done, int maxFrames = 40000)
+        {
+            for (int i = 0; i < maxFrames && !done(); i++)
+            {
+                if (Gestor.JugadorActual == Gestor.miJugador && !Gestor.jugadorNoPuedeColocar && Playable() is var cells && cells.Count > 0)
+                    Click(cells[0]);
+                else
+                    Engine.Step();
+            }
+            return done();
+        }
+    }
+}
