@@ -25,7 +25,7 @@ namespace Game.Tests
             Assert.True(Gestor.mapa.damePuntosTotal() > 0);
             Assert.Equal(1f, Gestor.LoadingProgress);
 
-            Engine.RunUntil(() => Gestor.JugadorActual == Gestor.miJugador);
+            Wait(() => Gestor.JugadorActual == Gestor.miJugador);
             Assert.Equal(Playable().Count, Selections());
         }
 
@@ -92,9 +92,9 @@ namespace Game.Tests
         {
             Play(scenario, 2);
             bool autoSaved = false;
-            Gestor.AutoSave += ok => autoSaved = ok;
+            Gestor.AutoSave += ok => autoSaved |= ok;
             Click(Playable().OrderBy(c => -Gestor.mapa.dameCoste(c)).First());
-            Assert.True(Engine.RunUntil(() => autoSaved));
+            Assert.True(Wait(() => autoSaved));
 
             Assert.True(SaveGamesManager.SaveGame("partida", scenario.ToString(), Gestor.mapa, Gestor.jugadores, Gestor.Turno,
                 Gestor.AccionesTurnoActual, Gestor.JugadorActual, Gestor.miJugador));

@@ -54,6 +54,16 @@ namespace Game.Tests
             Object.FindObjectsOfType<Tilemap>().Single(t => t.name == "TilemapTierra").Cells
                 .Where(c => Gestor.mapa.esOcupable(c, Gestor.Turno, Gestor.AccionesTurnoActual, Human.bandoJugador)).ToList();
 
+        /// <summary>Runs frames until <paramref name="done"/>, giving work on other threads (saves, the computer's search) real time.</summary>
+        protected static bool Wait(System.Func<bool> done)
+        {
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            bool finished;
+            while (!(finished = done()) && clock.Elapsed.TotalSeconds < 60)
+                Engine.Step();
+            return finished;
+        }
+
         /// <summary>Clicks a cell with the left button, through the camera and the grid.</summary>
         protected void Click(Vector3Int cell)
         {
@@ -65,16 +75,13 @@ namespace Game.Tests
         protected bool PlayToTheEnd() => PlayUntil(() => Gestor.finalPartida);
 
         /// <summary>Plays, the human taking the first playable cell on each of its turns, until <paramref name="done"/>.</summary>
-        protected bool PlayUntil(System.Func<bool> done, int maxFrames = 40000)
+        protected bool PlayUntil(System.Func<bool> done) => Wait(() =>
         {
-            for (int i = 0; i < maxFrames && !done(); i++)
-            {
-                if (Gestor.JugadorActual == Gestor.miJugador && !Gestor.jugadorNoPuedeColocar && Playable() is var cells && cells.Count > 0)
-                    Click(cells[0]);
-                else
-                    Engine.Step();
-            }
+            if (done())
+                return true;
+            if (Gestor.JugadorActual == Gestor.miJugador && !Gestor.jugadorNoPuedeColocar && !Gestor.finalPartida && Playable() is var cells && cells.Count > 0)
+                Click(cells[0]);
             return done();
-        }
+        });
     }
 }
