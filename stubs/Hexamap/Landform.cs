@@ -24,14 +24,16 @@ namespace Hexamap
             Exclusive = exclusive;
         }
 
-        /// <summary>The cells the landform takes; null takes none.</summary>
+        /// <summary>The cells the landform takes; null takes none, empty asks to be tried again.</summary>
         protected abstract IEnumerable<Coords> AllocateLandform();
 
-        /// <summary>What AllocateLandform gave, kept to the allocated cells.</summary>
+        /// <summary>What AllocateLandform gave, kept to the allocated cells; it is asked up to ten times while it gives none.</summary>
         public IEnumerable<Coords> Allocate()
         {
             var allowed = AllocatedCoords.ToHashSet();
-            return (AllocateLandform() ?? Enumerable.Empty<Coords>()).Where(allowed.Contains).Distinct().ToList();
+            IEnumerable<Coords> taken;
+            for (int tries = 1; (taken = AllocateLandform()) != null && !taken.Any() && tries < 10; tries++) { }
+            return (taken ?? Enumerable.Empty<Coords>()).Where(allowed.Contains).Distinct().ToList();
         }
 
         /// <summary>
