@@ -1,3 +1,4 @@
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -19,4 +20,8 @@ public static partial class Scenes
         new GameObject("Managers").AddComponent<SettingsManager>();
         new GameObject("LoadMainMenu").AddComponent<LoadMainMenu>();
     }
+
+    /// <summary>Sets a serialized field as the editor does, a private one too.</summary>
+    static void Serialize(Component component, string field, object value) =>
+        component.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(component, value);
 }

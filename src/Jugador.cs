@@ -11,6 +11,8 @@ public class Jugador : INetworkSerializable
     public int puntosJugador;
     public bool esIA;
     public ulong localClientId;
+    // The players in turn order; each number is also the player's colour (GameUtilities).
+    public const int JugadorUno = 0, JugadorDos = 1, JugadorTres = 2, JugadorCuatro = 3, JugadorCinco = 4, JugadorSeis = 5;
 
     public Jugador(int bando,int color, bool IA)
     {

@@ -51,6 +51,7 @@ public class MainMenuScreensManager : MonoBehaviour
         _continueButton = m_MainMenuDocument.rootVisualElement.Q<VisualElement>("ContinueButton");
         _continueButton.RegisterCallback<ClickEvent>(ev =>
         {
+            GetComponent<UserIntefaceController>().TransitionToScene();
         });
         // Continue is clickable only while a current game exists. The check runs on each enable,
         // so it reflects SavedGame.current at that moment.

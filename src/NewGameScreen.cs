@@ -157,7 +157,7 @@ public class NewGameScreen : MenuScreen
 
     private void SelectScenario(ClickEvent evt)
     {
-        // The clicked element's first Label carries the scenario; its name minus the last five
+        // The clicked element's first Label carries the scenario; its name minus the last six
         // characters must match a Scenario value, e.g. a label named "Maya_label" gives "Maya".
         var actualScenario = (evt.target as VisualElement)?.Q<Label>();
 
@@ -168,7 +168,7 @@ public class NewGameScreen : MenuScreen
             _scenarioLabel.text = actualScenario.text;
             _selectedScenario = GameUtilities
                 .GetEnumValueFromString<Scenario>(
-                    actualScenario.name[..^5]
+                    actualScenario.name[..^6]
                 );
 
             _generateButton.SetEnabled(true);

@@ -33,8 +33,9 @@ public class NewGameScreenController : MonoBehaviour
 
     private void OnNewGameScreen_GenerateClicked(MapCreationInfo value)
     {
-        // Settings are saved and the current game cleared before the scenario scene is loaded.
-        SettingsManager.Instance.SaveSettings();
+        // Settings, the difficulty chosen here included, are applied and saved and the current game
+        // cleared before the scenario scene is loaded.
+        SettingsManager.Instance.ApplyAndSaveChanges();
         SaveGamesManager.ClearCurrentGame();
 
         // Only Scenario and Players are copied into the assigned _mapCreationInfo. Its other

@@ -268,8 +268,8 @@ public class SettingsManager : MonoBehaviour
     /// </summary>
     public void ApplyAndSaveChanges()
     {
-        ApplyChanges();
         _currentSettings = new Settings(_newSettings);
+        ApplyChanges();
         SaveSettings();
     }
 

@@ -246,6 +246,7 @@ public class SettingsScreen : MenuScreen
         }
 
         _fullScreenToggle.value = oldSettings.FullScreen;
+        _persistentPopupsToggle.value = oldSettings.PersistentPopUps;
 
         for (int i = 0; i < LocalizationSettings.AvailableLocales.Locales.Count; i++)
         {
