@@ -17,8 +17,8 @@ public static partial class Scenes
     }
 
     /// <summary>
-    /// The parts that need the saved games (MainMenuSaves.cs, built once SaveData.cs is): the Load Game
-    /// screen, the New Game controller and the MainMenuScreensManager.
+    /// The parts that need the saved games and the multiplayer screen (MainMenuSaves.cs, built once SaveData.cs and
+    /// MultiplayerScreen.cs are): the Load Game screen, the New Game controller and the MainMenuScreensManager.
     /// </summary>
     static partial void MainMenuSaves(GameObject ui, NewGameScreen newGameScreen, SettingsScreen settingsScreen);
 }
