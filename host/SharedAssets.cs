@@ -1,10 +1,7 @@
 using UnityEngine;
 
-/// <summary>
-/// The assets several scenes share, made once as the project's asset files are.
-/// </summary>
 public static partial class Scenes
 {
-    /// <summary>The scenario and player count the New Game screen sets and every scenario's Gestor reads.</summary>
+    /// <summary>The one MapCreationInfo asset: the New Game controller writes it and every Gestor reads it.</summary>
     public static readonly MapCreationInfo MapCreationInfo = ScriptableObject.CreateInstance<MapCreationInfo>();
 }

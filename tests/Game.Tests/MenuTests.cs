@@ -1,3 +1,6 @@
+using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
 using SimpleFileBrowser;
 using UIControls;
 using UnityEngine;
@@ -8,46 +11,37 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>
-    /// The New Game and Settings screens and the string table, in the Main Menu scene as the host builds it.
-    /// Each screen is opened with ShowScreen, as the menu's button does.
-    /// </summary>
+    /// <summary>The main menu, its Settings screen and the string table, in the Main Menu scene as the host builds it.</summary>
     public class MenuTests : EngineTest
     {
-        static VisualElement Open<T>() where T : MenuScreen
+        /// <summary>Loads the Main Menu scene and clicks one of its buttons; the document's root.</summary>
+        internal static VisualElement MainMenu(string button = null)
         {
             SceneManager.LoadScene("Main Menu");
             Engine.Step();
-            Object.FindObjectOfType<T>().ShowScreen();
-            return Object.FindObjectOfType<UIDocument>().rootVisualElement.Q(typeof(T).Name);
+            var root = Object.FindObjectOfType<UIDocument>().rootVisualElement;
+            if (button != null)
+                Assert.True(PointerInput.Click(root.Q(button)));
+            return root;
         }
 
         [Fact]
-        public void PickingAScenarioShowsItsNameAndOptionsAndGenerateGivesItWithThePlayers()
+        public void EachButtonShowsItsScreenAndHidesTheOthers()
         {
-            var screen = Open<NewGameScreen>();
-            MapCreationInfo generated = null;
-            Object.FindObjectOfType<NewGameScreen>().GenerateClicked += info => generated = info;
-            var generate = screen.Q<Button>("Generate__button");
-
-            Assert.False(PointerInput.Click(generate));
-            Assert.True(screen.Q("OptionsPanelColumnOne").style.visibility == Visibility.Hidden);
-
-            Assert.True(PointerInput.Click(screen.Q("MayaPanel")));
-            Assert.Equal("Maya", screen.Q<Label>("Scenario__label").text);
-            Assert.True(screen.Q("OptionsPanelColumnOne").style.visibility == Visibility.Visible);
-            screen.Q<DropdownField>("Players__dropDown").value = "5";
-            Assert.True(PointerInput.Click(generate));
-
-            Assert.Equal(Scenario.Maya, generated.Scenario);
-            Assert.Equal(5, generated.Players);
+            var root = MainMenu();
+            var screens = new[] { "NewGameScreen", "SettingsScreen", "LoadGameScreen" };
+            foreach (var shown in screens)
+            {
+                Assert.True(PointerInput.Click(root.Q(shown.Replace("Screen", "Button"))));
+                Assert.All(screens, s => Assert.Equal(s == shown, root.Q(s).style.display == DisplayStyle.Flex));
+            }
         }
 
         [Fact]
         public void TheDifficultyListIsInTheSelectedLanguage()
         {
             PlayerPrefs.SetInt("IALevel", 3);
-            var level = Open<NewGameScreen>().Q<DropdownField>("IALevel__DropdownField");
+            var level = MainMenu("NewGameButton").Q("NewGameScreen").Q<DropdownField>("IALevel__DropdownField");
 
             Assert.Equal(new[] { "Muy fácil", "Fácil", "Normal", "Avanzado", "Difícil", "Muy difícil" }, level.choices);
             Assert.Equal("Difícil", level.value);
@@ -63,8 +57,7 @@ namespace Game.Tests
         {
             Assert.Equal("NOSUCHKEY", LocalizationService.LocalizeUIString("NOSUCHKEY"));
             Assert.Equal("El jugador 3 ha cerrado 2 hexágonos",
-                LocalizationService.LocalizeUIString("PLAYERCLOSESBOLSA", LocalizationSettings.AvailableLocales.GetLocale("es"),
-                    FallbackBehavior.DontUseFallback, 3, 2));
+                LocalizationService.LocalizeUIString("PLAYERCLOSESBOLSA", null, FallbackBehavior.DontUseFallback, 3, 2));
             Assert.Equal(Scenario.None, GameUtilities.GetEnumValueFromString<Scenario>("Maya_"));
         }
 
@@ -80,7 +73,7 @@ namespace Game.Tests
             PlayerPrefs.SetInt("StartPosition", 1);
             PlayerPrefs.SetString("SavePath", DataPath);
 
-            var screen = Open<SettingsScreen>();
+            var screen = MainMenu("SettingsButton").Q("SettingsScreen");
 
             Assert.Equal("English", screen.Q<DropdownField>("Language__DropdownField").value);
             Assert.Equal("1280 x 720", screen.Q<DropdownField>("Resolution__DropdownField").value);
@@ -93,7 +86,7 @@ namespace Game.Tests
         [Fact]
         public void ApplyMakesTheChangesCurrentAndSavesThem()
         {
-            var screen = Open<SettingsScreen>();
+            var screen = MainMenu("SettingsButton").Q("SettingsScreen");
             screen.Q<DropdownField>("Language__DropdownField").value = "English";
             screen.Q<DropdownField>("Resolution__DropdownField").value = "1280 x 720";
             screen.Q<DropdownField>("IALevel__DropdownField").value = "Difícil";
@@ -121,7 +114,7 @@ namespace Game.Tests
         [Fact]
         public void RevertPutsTheControlsBackAndDropsTheChanges()
         {
-            var screen = Open<SettingsScreen>();
+            var screen = MainMenu("SettingsButton").Q("SettingsScreen");
             var language = screen.Q<DropdownField>("Language__DropdownField");
             var level = screen.Q<DropdownField>("IALevel__DropdownField");
             var fullScreen = screen.Q<SlideToggle>("FullScreen__Toggle");
@@ -144,6 +137,89 @@ namespace Game.Tests
 
             Assert.True(PointerInput.Click(screen.Q<Button>("Close__button")));
             Assert.True(screen.style.display == DisplayStyle.None);
+        }
+    }
+
+    /// <summary>The main menu's ways into a game: New Game, Load Game and Continue.</summary>
+    public class MenuGameTests : ScenarioTest
+    {
+        static VisualElement Rows(VisualElement screen) => screen.Q<ListView>().Q<ScrollView>().contentContainer;
+
+        void Save(string name) => SaveGamesManager.SaveGame(name, "Tuareg", Gestor.mapa, Gestor.jugadores, Gestor.Turno,
+            Gestor.AccionesTurnoActual, Gestor.JugadorActual, Gestor.miJugador);
+
+        [Fact]
+        public void NewGameStartsThePickedScenarioWithThePlayersAndDifficulty()
+        {
+            var screen = MenuTests.MainMenu("NewGameButton").Q("NewGameScreen");
+            var generate = screen.Q<Button>("Generate__button");
+            Assert.False(PointerInput.Click(generate));
+            Assert.True(screen.Q("OptionsPanelColumnOne").style.visibility == Visibility.Hidden);
+
+            Assert.True(PointerInput.Click(screen.Q("MayaPanel")));
+            Assert.Equal("Maya", screen.Q<Label>("Scenario__label").text);
+            Assert.True(screen.Q("OptionsPanelColumnOne").style.visibility == Visibility.Visible);
+            screen.Q<DropdownField>("Players__dropDown").value = "5";
+            screen.Q<DropdownField>("IALevel__DropdownField").value = "Difícil";
+            SavedGame.current = (SavedGame)RuntimeHelpers.GetUninitializedObject(typeof(SavedGame));
+            Assert.True(PointerInput.Click(generate));
+            Engine.Step();
+
+            Assert.Equal("Maya", SceneManager.GetActiveScene().name);
+            Assert.Equal(5, Object.FindObjectOfType<Gestor>().jugadores.Length);
+            Assert.Equal(NivelDificultad.Dificil, SettingsManager.Instance.DifficultyLevel);
+            Assert.Equal(3, PlayerPrefs.GetInt("IALevel"));
+            Assert.Null(SavedGame.current);
+        }
+
+        [Fact]
+        public void LoadGameListsTheSavesNewestFirstDeletesAndLoadsTheChosenOne()
+        {
+            MenuTests.MainMenu(); // with no save folder yet, the list fails to load
+            Play(Scenario.Tuareg, 2);
+            PlayUntil(() => Gestor.Turno == 1 && Gestor.JugadorActual == Gestor.miJugador);
+            Save("older");
+            Save("newer");
+            File.WriteAllText(Path.Combine(SettingsManager.Instance.SavePath, "junk"), "not a save");
+
+            var root = MenuTests.MainMenu();
+            var screen = root.Q("LoadGameScreen");
+            Assert.True(Engine.RunUntil(() => { System.Threading.Thread.Sleep(1); return screen.Q<ListView>().itemsSource != null; }, 5000));
+            Assert.True(PointerInput.Click(root.Q("LoadGameButton")));
+            var names = Rows(screen).Children().Select(r => r.Q<Label>("SaveName").text).ToList();
+            Assert.Equal(new[] { "newer", "older" }, names.Take(2));
+            Assert.DoesNotContain("junk", names);
+            Assert.False(PointerInput.Click(screen.Q<Button>("Load__button")));
+
+            Assert.True(PointerInput.DoubleClick(Rows(screen)[0]));
+            Assert.Equal("newer", screen.Q<Label>("SaveName__label").text);
+            Assert.True(PointerInput.Click(Rows(screen)[0].Q<Button>()));
+            Assert.True(screen.Q("OptionsPanelColumnOne").style.visibility == Visibility.Hidden);
+            Assert.False(File.Exists(Path.Combine(SettingsManager.Instance.SavePath, "newer")));
+
+            Assert.True(PointerInput.DoubleClick(Rows(screen)[0]));
+            Assert.Equal((2, 1, "Tuareg"), (screen.Q<IntegerField>("PlayerNumber__IntegerField").value,
+                screen.Q<IntegerField>("Turn__IntegerField").value, screen.Q<Label>("Scenario__label").text));
+            Assert.True(PointerInput.Click(screen.Q<Button>("Load__button")));
+            Engine.Step();
+            Assert.Equal("Tuareg", SceneManager.GetActiveScene().name);
+            Assert.Equal("older", SavedGame.current.saveGameName);
+            Assert.Equal(1, Object.FindObjectOfType<Gestor>().Turno);
+        }
+
+        [Fact]
+        public void ContinueIsEnabledOnlyWithACurrentGameAndGoesOnWithIt()
+        {
+            Assert.False(MenuTests.MainMenu().Q("ContinueButton").enabledSelf);
+            Play(Scenario.Tuareg, 2);
+            PlayUntil(() => Gestor.Turno == 1 && Gestor.JugadorActual == Gestor.miJugador);
+            Save("partida");
+
+            MenuTests.MainMenu("ContinueButton");
+            Engine.Step();
+
+            Assert.Equal("Tuareg", SceneManager.GetActiveScene().name);
+            Assert.Equal(1, Object.FindObjectOfType<Gestor>().Turno);
         }
     }
 }
