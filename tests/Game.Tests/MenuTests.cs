@@ -184,7 +184,7 @@ namespace Game.Tests
 
             var root = MenuTests.MainMenu();
             var screen = root.Q("LoadGameScreen");
-            Assert.True(Engine.RunUntil(() => { System.Threading.Thread.Sleep(1); return screen.Q<ListView>().itemsSource != null; }, 5000));
+            Assert.True(Wait(() => screen.Q<ListView>().itemsSource != null));
             Assert.True(PointerInput.Click(root.Q("LoadGameButton")));
             var names = Rows(screen).Children().Select(r => r.Q<Label>("SaveName").text).ToList();
             Assert.Equal(new[] { "newer", "older" }, names.Take(2));
