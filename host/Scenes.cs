@@ -29,6 +29,10 @@ public static partial class Scenes
         new GameObject("LoadMainMenu").AddComponent<LoadMainMenu>();
     }
 
+    /// <summary>Sets a serialized field as the editor does, a private one too.</summary>
+    static void Serialize(Component component, string field, object value) =>
+        component.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(component, value);
+
     static void RegisterPrefabs()
     {
         Resources.AddFolder("Unidades", name => name == "Carro" || name == "Mula"

@@ -53,7 +53,7 @@ public static class SaveGamesManager
     /// <returns>returns true if everything is going ok</returns>
     public static async Task<bool> LoadAllGamesAsync()
     {
-        var oldSavedGames = new SortedList<DateTime, SavedGame>(savedGames);
+        var oldSavedGames = new SortedList<DateTime, SavedGame>(savedGames, savedGames.Comparer);
 
         try
         {
