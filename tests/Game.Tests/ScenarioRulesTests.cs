@@ -13,6 +13,7 @@ namespace Game.Tests
         public void TurnZeroTakesAnyFreeCellWorthTwoAndLaterTurnsOnlyCellsBesideTheirOwn()
         {
             var mapa = Play(Scenario.Tuareg, 2).mapa;
+            mapa.Inicia(2, 7);
             var rich = Free(c => mapa.dameCoste(c) == 1 && mapa.damePuntos(c) > 1);
 
             Assert.True(mapa.esOcupable(rich, 0, 2, 1));

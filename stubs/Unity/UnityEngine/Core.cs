@@ -20,7 +20,7 @@ namespace UnityEngine
         public static float realtimeSinceStartup => unscaledTime;
         public static int frameCount => Engine.Frame;
         internal static void Advance() { time += deltaTime; unscaledTime += captureDeltaTime; }
-        internal static void Reset() { time = unscaledTime = 0; timeScale = 1; }
+        internal static void Reset() { time = unscaledTime = 0; timeScale = 1; captureDeltaTime = 1f / 30f; }
     }
 
     public static class Random
