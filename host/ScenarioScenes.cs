@@ -1,9 +1,10 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UIElements;
 
 /// <summary>
 /// The six scenario scenes: a Grid with its TilemapTierra, Gestor and the scenario's map on one object, and the main
-/// camera with Camara.
+/// camera with Camara, and the UI object: the game view's UIDocument, GameScreen, PopUpText and GameScreenController.
 /// </summary>
 public static partial class Scenes
 {
@@ -26,5 +27,16 @@ public static partial class Scenes
         var gestor = gestorObject.AddComponent<Gestor>();
         gestor.grid = grid;
         gestor._mapCreationInfo = MapCreationInfo;
+
+        var ui = new GameObject("UI");
+        var document = ui.AddComponent<UIDocument>();
+        document.visualTreeAsset = Resources.Load<VisualTreeAsset>("GameUI/GameScreen");
+        var gameScreen = ui.AddComponent<GameScreen>();
+        var popUpText = ui.AddComponent<PopUpText>();
+        var controller = ui.AddComponent<GameScreenController>();
+        controller._gameScreen = gameScreen;
+        controller._gestor = gestor;
+        Serialize(popUpText, "_gameScreenController", controller);
+        Serialize(popUpText, "_Document", document);
     }
 }

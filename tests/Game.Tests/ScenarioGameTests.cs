@@ -70,19 +70,11 @@ namespace Game.Tests
         public void ClosingAPocketGivesItToThePlayerWhoClosedIt()
         {
             Play(Scenario.Tuareg, 2);
-            PlayUntil(() => Gestor.Turno == 1 && Gestor.JugadorActual == Gestor.miJugador);
-            var mapa = Gestor.mapa;
-            var pocket = mapa.GetMapInfoHexesForSave().Keys.First(c => mapa.dameBando(c) == 0 && mapa.dameCoste(c) > 0 &&
-                mapa.dameCoordAdyacentes(c).All(n => mapa.dameBando(n) == 0 && mapa.dameCoste(n) == 1 &&
-                    mapa.dameCoordAdyacentes(n).All(m => mapa.dameBando(m) == 0)));
-            var ring = mapa.dameCoordAdyacentes(pocket);
-            foreach (var n in ring.Skip(1))
-                mapa.ponBando(n, Human.bandoJugador);
 
-            Click(ring[0]);
+            var pocket = ClosePocket();
 
-            Assert.Equal(Human.bandoJugador, mapa.dameBando(pocket));
-            Assert.Contains(pocket, mapa.GetBolsasForSave());
+            Assert.Equal(Human.bandoJugador, Gestor.mapa.dameBando(pocket));
+            Assert.Contains(pocket, Gestor.mapa.GetBolsasForSave());
         }
 
         [Theory]

@@ -8,12 +8,13 @@ namespace Game.Tests
 {
     /// <summary>
     /// Base of the tests that play a scenario scene: the scene is loaded as the New Game screen leaves it, and every
-    /// message Gestor shows is closed at once, as a player closing the pop-up would.
+    /// message Gestor shows is closed at once, as a player closing the pop-up would (unless CloseMessages is false).
     /// </summary>
     public abstract class ScenarioTest : EngineTest
     {
         protected readonly List<string> Messages = new List<string>();
         protected Gestor Gestor;
+        protected bool CloseMessages = true;
 
         protected ScenarioTest()
         {
@@ -44,7 +45,8 @@ namespace Game.Tests
         void OnSceneLoaded(Scene scene, LoadSceneMode mode)
         {
             Gestor = Object.FindObjectOfType<Gestor>();
-            Gestor.ShowMessage += (text, player, persistent, closed) => { Messages.Add(text); closed?.Invoke(); };
+            if (CloseMessages)
+                Gestor.ShowMessage += (text, player, persistent, closed) => { Messages.Add(text); closed?.Invoke(); };
         }
 
         protected Jugador Human => Gestor.jugadores[Gestor.miJugador];
@@ -69,6 +71,24 @@ namespace Game.Tests
         {
             Input.Click(0, Camera.main.WorldToScreenPoint(Gestor.grid.CellToWorld(cell)));
             Engine.Step();
+        }
+
+        /// <summary>Plays to the human's turn in turn 1 and closes a pocket: the human holds all the ring around a free cell
+        /// but one of cost 1, and takes that one. Returns the pocket's cell.</summary>
+        protected Vector3Int ClosePocket()
+        {
+            PlayUntil(() => Gestor.Turno == 1 && Gestor.JugadorActual == Gestor.miJugador);
+            var mapa = Gestor.mapa;
+            var pocket = mapa.GetMapInfoHexesForSave().Keys.First(c => mapa.dameBando(c) == 0 && mapa.dameCoste(c) > 0 &&
+                mapa.dameCoordAdyacentes(c).Any(n => mapa.dameCoste(n) == 1) &&
+                mapa.dameCoordAdyacentes(c).All(n => mapa.dameBando(n) == 0 && mapa.dameCoste(n) > 0 &&
+                    mapa.dameCoordAdyacentes(n).All(m => mapa.dameBando(m) == 0)));
+            var ring = mapa.dameCoordAdyacentes(pocket);
+            var last = ring.First(n => mapa.dameCoste(n) == 1);
+            foreach (var n in ring.Where(n => n != last))
+                mapa.ponBando(n, Human.bandoJugador);
+            Click(last);
+            return pocket;
         }
 
         /// <summary>Plays to the end: the human takes the first playable cell on each of its turns.</summary>
