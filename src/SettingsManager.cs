@@ -225,6 +225,8 @@ public class SettingsManager : MonoBehaviour
     public void SetSaveFolder(string path)
     {
         _newSettings.SavePath = path;
+        _currentSettings.SavePath = path;
+        SaveSettings();
     }
 
     public void SetIALevel(int level)

@@ -96,6 +96,7 @@ namespace Game.Tests
             Engine.Step();
             Engine.Step();
             Assert.Equal(DataPath, screen.Q<TextField>("SaveFolder__field").value);
+            Assert.Equal(DataPath, SettingsManager.Instance.SavePath);
 
             Assert.True(PointerInput.Click(screen.Q<Button>("Apply__button")));
 
@@ -103,7 +104,6 @@ namespace Game.Tests
             Assert.Equal(1280, Screen.width);
             Assert.False(Screen.fullScreen);
             Assert.Equal(NivelDificultad.Dificil, SettingsManager.Instance.DifficultyLevel);
-            Assert.Equal(DataPath, SettingsManager.Instance.SavePath);
             Engine.Reset();
             Assert.Equal("en", PlayerPrefs.GetString("Language"));
             Assert.Equal(3, PlayerPrefs.GetInt("IALevel"));
