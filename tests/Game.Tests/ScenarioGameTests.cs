@@ -93,8 +93,7 @@ namespace Game.Tests
             Play(scenario, 2);
             bool autoSaved = false;
             Gestor.AutoSave += ok => autoSaved |= ok;
-            Click(Playable().OrderBy(c => -Gestor.mapa.dameCoste(c)).First());
-            Assert.True(Wait(() => autoSaved));
+            Assert.True(PlayUntil(() => autoSaved));
 
             Assert.True(SaveGamesManager.SaveGame("partida", scenario.ToString(), Gestor.mapa, Gestor.jugadores, Gestor.Turno,
                 Gestor.AccionesTurnoActual, Gestor.JugadorActual, Gestor.miJugador));
