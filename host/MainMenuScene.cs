@@ -1,10 +1,12 @@
+using Unity.Netcode;
+using Unity.Netcode.Transports.UTP;
 using UnityEngine;
 using UnityEngine.UIElements;
 
 public static partial class Scenes
 {
     /// <summary>
-    /// One object holds the main menu document, its modal screens and their controllers.
+    /// One object holds the main menu document, its modal screens and their controllers; another the online managers.
     /// </summary>
     static void MainMenu()
     {
@@ -24,13 +26,18 @@ public static partial class Scenes
         loadGameController._loadGameScreen = loadGameScreen;
         loadGameController._userInterfaceController = ui.AddComponent<UserIntefaceController>();
 
-        // Multiplayer goes here: MultiplayerScreen and its controller on `ui`, the screen also into the manager's
-        // m_MultiplayerScreen, and the `MultiplayerManager` object (MultiplayerManager, LobbyManager, NetworkManager
-        // with UnityTransport), kept across scenes.
+        var multiplayerScreen = ui.AddComponent<MultiplayerScreen>();
+        // MultiplayerManager keeps this object (and so the lobby and the network session) across scenes.
+        var multiplayer = new GameObject("MultiplayerManager");
+        multiplayer.AddComponent<MultiplayerManager>();
+        multiplayer.AddComponent<LobbyManager>();
+        multiplayer.AddComponent<NetworkManager>();
+        multiplayer.AddComponent<UnityTransport>();
 
         var screens = ui.AddComponent<MainMenuScreensManager>();
         Serialize(screens, "m_NewGameScreen", newGameScreen);
         Serialize(screens, "m_SettingsScreen", settingsScreen);
         Serialize(screens, "m_LoadGameScreen", loadGameScreen);
+        Serialize(screens, "m_MultiplayerScreen", multiplayerScreen);
     }
 }

@@ -153,6 +153,8 @@ public class LobbyManager : MonoBehaviour
     {
         try
         {
+            // The difficulty picked on the screen waits in the new settings until they are applied.
+            SettingsManager.Instance.ApplyAndSaveChanges();
             var options = new CreateLobbyOptions
             {
                 Player = GetPlayer(),

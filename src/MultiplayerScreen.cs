@@ -452,8 +452,7 @@ public class MultiplayerScreen : MenuScreen
             {
                 playerList.Add(new Player("0", "0", new Dictionary<string, PlayerDataObject>() {{"Score", new PlayerDataObject(PlayerDataObject.VisibilityOptions.Public, "25")}}));
             }
-            // The sort compares the Score values as strings, not as numbers.
-            var orderedPlayers = playerList.OrderBy(x => x.Data["Score"].Value).ToList();
+            var orderedPlayers = playerList.OrderBy(x => int.Parse(x.Data["Score"].Value)).ToList();
             // Returns -1 if the local authenticated player is not in the list. That value is
             // passed straight to SetMiJugador by both callers.
             currentPlayerIndex = orderedPlayers.FindIndex(x => x.Id == AuthenticationService.Instance.PlayerId);

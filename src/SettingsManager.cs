@@ -247,13 +247,13 @@ public class SettingsManager : MonoBehaviour
     }
     public void SetPlayerName(string playerName)
     {
-        _currentSettings.PlayerName = playerName;
+        _currentSettings.PlayerName = _newSettings.PlayerName = playerName;
         SaveSettings();
     }
 
     public void SetScore(int score)
     {
-        _currentSettings.Score = score;
+        _currentSettings.Score = _newSettings.Score = score;
         SaveSettings();
     }
 

@@ -23,11 +23,13 @@ namespace Game.Tests
             SettingsManager.Instance.ApplyAndSaveChanges();
         }
 
-        protected Gestor Load(string scene)
+        protected Gestor Load(string scene) => Load(() => { SceneManager.LoadScene(scene); Engine.Step(); });
+
+        /// <summary>Runs <paramref name="load"/>, which loads a scenario scene.</summary>
+        protected Gestor Load(System.Action load)
         {
             SceneManager.sceneLoaded += OnSceneLoaded;
-            SceneManager.LoadScene(scene);
-            Engine.Step();
+            load();
             SceneManager.sceneLoaded -= OnSceneLoaded;
             // The player does not scroll by resting the pointer at the screen's edge.
             Object.FindObjectOfType<Camara>().anchuraBordeScroll = 0;

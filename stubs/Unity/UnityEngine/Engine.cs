@@ -21,7 +21,7 @@ namespace UnityEngine
         public static int Frame { get; private set; }
 
         static readonly List<(Object obj, float time)> pendingDestroy = new List<(Object, float)>();
-        static readonly MainLoopContext context = new MainLoopContext();
+        static MainLoopContext context = new MainLoopContext();
         static readonly Dictionary<(Type, string), MethodInfo> messages = new Dictionary<(Type, string), MethodInfo>();
 
         /// <summary>Builds the scene at <paramref name="buildIndex"/> and runs frames until Application.Quit or <paramref name="maxFrames"/>.</summary>
@@ -75,7 +75,8 @@ namespace UnityEngine
             foreach (var go in Objects.ToList()) DestroyNow(go);
             Objects.Clear();
             pendingDestroy.Clear();
-            context.Clear();
+            // A fresh loop: work still running from before (a save on its thread) posts its continuation to the old one.
+            context = new MainLoopContext();
             QuitRequested = false;
             Application.quitting = false;
             Frame = 0;
@@ -331,7 +332,6 @@ namespace UnityEngine
                     catch (Exception e) { Debug.LogException(e); }
                 }
             }
-            public void Clear() { while (queue.TryDequeue(out _)) { } }
         }
     }
 
