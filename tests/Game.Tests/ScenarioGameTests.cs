@@ -56,7 +56,7 @@ namespace Game.Tests
         {
             Play(scenario, 3);
 
-            Assert.True(PlayToTheEnd());
+            Assert.True(PlayToTheEnd(), State());
             var scores = Gestor.jugadores.Select(j => Gestor.mapa.damePuntosBando(j.bandoJugador)).ToList();
             Assert.Equal(scores.Max(), Gestor.DameGanador().puntosJugador);
             Assert.True(scores.Max() >= Gestor.PuntosParaGanar);

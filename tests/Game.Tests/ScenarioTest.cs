@@ -49,6 +49,11 @@ namespace Game.Tests
 
         protected Jugador Human => Gestor.jugadores[Gestor.miJugador];
 
+        /// <summary>Where the game stands, for a failing assertion's message.</summary>
+        protected string State() => $"turn {Gestor.Turno}, player {Gestor.JugadorActual} of {Gestor.jugadores.Length}, human {Gestor.miJugador}, " +
+            $"actions {Gestor.AccionesTurnoActual}, playable {Playable().Count}, blocked {Gestor.jugadorNoPuedeColocar}, frame {Engine.Frame}, " +
+            $"scores {string.Join(",", Gestor.jugadores.Select(j => j.puntosJugador))} of {Gestor.mapa.damePuntosTotal()}, to win {Gestor.PuntosParaGanar}";
+
         /// <summary>The cells the human may take now.</summary>
         protected List<Vector3Int> Playable() =>
             Object.FindObjectsOfType<Tilemap>().Single(t => t.name == "TilemapTierra").Cells
