@@ -814,14 +814,16 @@ public abstract class Mapa : MonoBehaviour
 
                  puntosCosteTurnoActual = 2;
 
-                 // Growth is compared with the starting size. If the side has not grown at all, it
-                 // is cut off and the loop stops. Without this check the loop would never end.
+                 // Growth is compared with the size before this step. Once the side stops growing
+                 // without meeting a rival, it is cut off and the loop stops. Without this check the
+                 // loop would never end.
                  if(conJugadores[bando - 1].Count == tamanoInicialJugador)
                 {
                     UnityEngine.Debug.Log("jugador encerrado, salimos");
                     expandir = true;
 
                 }
+                 tamanoInicialJugador = conJugadores[bando - 1].Count;
 
             } while (!expandir);
 

@@ -70,12 +70,13 @@ namespace Game.Tests
         public void EachComputerLevelPicksALegalCell(int nivel)
         {
             var mapa = Play(Scenario.Hielo, 2).mapa;
-            foreach (var (bando, inicio) in new[] { (1, true), (2, false) })
+            // The rival has no cell to meet, as when it is shut in: the search still ends.
+            foreach (var inicio in new[] { true, false })
             {
-                var candidatos = mapa.dameCandidatosInicialesIA(0, 2, bando);
-                var elegida = mapa.damecasillaIA(0, 2, 2, 1, bando, candidatos, nivel, inicio);
+                var candidatos = mapa.dameCandidatosInicialesIA(0, 2, 2);
+                var elegida = mapa.damecasillaIA(0, 2, 2, 1, 2, candidatos, nivel, inicio);
                 Assert.Contains(elegida, candidatos);
-                mapa.ponBando(elegida, bando);
+                mapa.ponBando(elegida, 2);
             }
             var despues = mapa.dameCandidatosInicialesIA(1, 2, 2);
             var siguiente = mapa.damecasillaIA(1, 2, 2, 1, 2, despues, nivel);
