@@ -225,6 +225,8 @@ public class SettingsManager : MonoBehaviour
     public void SetSaveFolder(string path)
     {
         _newSettings.SavePath = path;
+        _currentSettings.SavePath = path;
+        SaveSettings();
     }
 
     public void SetIALevel(int level)
@@ -245,13 +247,13 @@ public class SettingsManager : MonoBehaviour
     }
     public void SetPlayerName(string playerName)
     {
-        _currentSettings.PlayerName = playerName;
+        _currentSettings.PlayerName = _newSettings.PlayerName = playerName;
         SaveSettings();
     }
 
     public void SetScore(int score)
     {
-        _currentSettings.Score = score;
+        _currentSettings.Score = _newSettings.Score = score;
         SaveSettings();
     }
 

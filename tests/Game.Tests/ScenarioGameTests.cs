@@ -56,7 +56,7 @@ namespace Game.Tests
         {
             Play(scenario, 3);
 
-            Assert.True(PlayToTheEnd());
+            Assert.True(PlayToTheEnd(), State());
             var scores = Gestor.jugadores.Select(j => Gestor.mapa.damePuntosBando(j.bandoJugador)).ToList();
             Assert.Equal(scores.Max(), Gestor.DameGanador().puntosJugador);
             Assert.True(scores.Max() >= Gestor.PuntosParaGanar);
@@ -85,8 +85,7 @@ namespace Game.Tests
             Play(scenario, 2);
             bool autoSaved = false;
             Gestor.AutoSave += ok => autoSaved |= ok;
-            Click(Playable().OrderBy(c => -Gestor.mapa.dameCoste(c)).First());
-            Assert.True(Wait(() => autoSaved));
+            Assert.True(PlayUntil(() => autoSaved));
 
             Assert.True(SaveGamesManager.SaveGame("partida", scenario.ToString(), Gestor.mapa, Gestor.jugadores, Gestor.Turno,
                 Gestor.AccionesTurnoActual, Gestor.JugadorActual, Gestor.miJugador));

@@ -24,11 +24,13 @@ namespace Game.Tests
             SettingsManager.Instance.ApplyAndSaveChanges();
         }
 
-        protected Gestor Load(string scene)
+        protected Gestor Load(string scene) => Load(() => { SceneManager.LoadScene(scene); Engine.Step(); });
+
+        /// <summary>Runs <paramref name="load"/>, which loads a scenario scene.</summary>
+        protected Gestor Load(System.Action load)
         {
             SceneManager.sceneLoaded += OnSceneLoaded;
-            SceneManager.LoadScene(scene);
-            Engine.Step();
+            load();
             SceneManager.sceneLoaded -= OnSceneLoaded;
             // The player does not scroll by resting the pointer at the screen's edge.
             Object.FindObjectOfType<Camara>().anchuraBordeScroll = 0;
@@ -50,6 +52,11 @@ namespace Game.Tests
         }
 
         protected Jugador Human => Gestor.jugadores[Gestor.miJugador];
+
+        /// <summary>Where the game stands, for a failing assertion's message.</summary>
+        protected string State() => $"turn {Gestor.Turno}, player {Gestor.JugadorActual} of {Gestor.jugadores.Length}, human {Gestor.miJugador}, " +
+            $"actions {Gestor.AccionesTurnoActual}, playable {Playable().Count}, blocked {Gestor.jugadorNoPuedeColocar}, frame {Engine.Frame}, " +
+            $"scores {string.Join(",", Gestor.jugadores.Select(j => j.puntosJugador))} of {Gestor.mapa.damePuntosTotal()}, to win {Gestor.PuntosParaGanar}";
 
         /// <summary>The cells the human may take now.</summary>
         protected List<Vector3Int> Playable() =>
