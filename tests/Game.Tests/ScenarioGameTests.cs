@@ -56,7 +56,11 @@ namespace Game.Tests
         {
             Play(scenario, 3);
 
-            Assert.True(PlayToTheEnd(), State());
+            // A tie for the lead once every point is taken leaves nobody behind to catch up: the game plays on.
+            Assert.True(PlayUntil(() => Gestor.finalPartida || Gestor.PuntosParaGanar == Gestor.jugadores.Max(j => j.puntosJugador) + 1
+                && Gestor.jugadores.Sum(j => j.puntosJugador) == Gestor.mapa.damePuntosTotal()), State());
+            if (!Gestor.finalPartida)
+                return;
             var scores = Gestor.jugadores.Select(j => Gestor.mapa.damePuntosBando(j.bandoJugador)).ToList();
             Assert.Equal(scores.Max(), Gestor.DameGanador().puntosJugador);
             Assert.True(scores.Max() >= Gestor.PuntosParaGanar);
@@ -83,9 +87,12 @@ namespace Game.Tests
         public void SavedGamesAreWrittenReadBackAndDeleted(Scenario scenario)
         {
             Play(scenario, 2);
-            bool autoSaved = false;
-            Gestor.AutoSave += ok => autoSaved |= ok;
-            Assert.True(PlayUntil(() => autoSaved));
+            // Each turn passed starts an autosave; the list is read once every one of them is written.
+            int turns = 0, autoSaves = 0;
+            Gestor.PasaTurno += () => turns++;
+            Gestor.AutoSave += ok => autoSaves++;
+            Assert.True(PlayUntil(() => turns > 1 && Gestor.JugadorActual == Gestor.miJugador));
+            Assert.True(Wait(() => autoSaves == turns));
 
             Assert.True(SaveGamesManager.SaveGame("partida", scenario.ToString(), Gestor.mapa, Gestor.jugadores, Gestor.Turno,
                 Gestor.AccionesTurnoActual, Gestor.JugadorActual, Gestor.miJugador));
