@@ -7,6 +7,9 @@ namespace Game.Tests
 {
     public class ScenarioGameTests : ScenarioTest
     {
+        public static TheoryData<Scenario> Scenarios =>
+            new TheoryData<Scenario>(Scenario.Tuareg, Scenario.Hielo, Scenario.Nilo, Scenario.Feudal, Scenario.Maya, Scenario.Vikingo);
+
         static int Selections() => Object.FindObjectsOfType<SpriteRenderer>().Count(r => r.name.StartsWith("Seleccion1") || r.name.StartsWith("Seleccion2"));
 
         [Theory]
@@ -46,12 +49,7 @@ namespace Game.Tests
         }
 
         [Theory]
-        [InlineData(Scenario.Tuareg)]
-        [InlineData(Scenario.Hielo)]
-        [InlineData(Scenario.Nilo)]
-        [InlineData(Scenario.Feudal)]
-        [InlineData(Scenario.Maya)]
-        [InlineData(Scenario.Vikingo)]
+        [MemberData(nameof(Scenarios))]
         public void AGameIsPlayedToTheEndAndTheEndScreenLinesUpTheUnits(Scenario scenario)
         {
             Play(scenario, 3);
@@ -105,12 +103,7 @@ namespace Game.Tests
         }
 
         [Theory]
-        [InlineData(Scenario.Tuareg)]
-        [InlineData(Scenario.Hielo)]
-        [InlineData(Scenario.Nilo)]
-        [InlineData(Scenario.Feudal)]
-        [InlineData(Scenario.Maya)]
-        [InlineData(Scenario.Vikingo)]
+        [MemberData(nameof(Scenarios))]
         public void ASavedGameIsRestoredWithItsMapHexesTurnAndPlayers(Scenario scenario)
         {
             Play(scenario, 3);
