@@ -4,7 +4,7 @@ using UnityEngine.UIElements;
 
 /// <summary>
 /// The six scenario scenes: a Grid with its TilemapTierra, Gestor and the scenario's map on one object, and the main
-/// camera with Camara, and the UI object: the game view's UIDocument, GameScreen, PopUpText and GameScreenController.
+/// camera with Camara, and the UI object: the game view's UIDocument, GameScreen, PopUpText, UIDocumentLocalization and GameScreenController.
 /// </summary>
 public static partial class Scenes
 {
@@ -33,6 +33,7 @@ public static partial class Scenes
         document.visualTreeAsset = Resources.Load<VisualTreeAsset>("GameUI/GameScreen");
         var gameScreen = ui.AddComponent<GameScreen>();
         var popUpText = ui.AddComponent<PopUpText>();
+        ui.AddComponent<UIDocumentLocalization>();
         var controller = ui.AddComponent<GameScreenController>();
         controller._gameScreen = gameScreen;
         controller._gestor = gestor;

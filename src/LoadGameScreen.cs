@@ -88,7 +88,7 @@ public class LoadGameScreen : MenuScreen
             // savedGames.Values.
             index.text = i.ToString();
             name.text = savedGameItem.saveGameName;
-            scenario.text = savedGameItem.Turno.ToString();
+            scenario.text = savedGameItem.Escenario;
             date.text = savedGameItem.SaveTime.ToString();
 
             deleteButton.RegisterCallback<ClickEvent>(DeleteButton_onClick);

@@ -2,6 +2,7 @@ using System.IO;
 using System.Linq;
 using UIControls;
 using UnityEngine;
+using UnityEngine.Localization.Settings;
 using UnityEngine.SceneManagement;
 using UnityEngine.UIElements;
 using Xunit;
@@ -144,6 +145,9 @@ namespace Game.Tests
 
             Press("Quit__button");
             Assert.Equal(Visibility.Visible, window.style.visibility.value);
+            Assert.Equal(("Aceptar", "Cancelar"), (window.confirmButton.text, window.cancelButton.text));
+            LocalizationSettings.SelectedLocale = LocalizationSettings.AvailableLocales.GetLocale("en");
+            Assert.Equal(("Confirm", "Cancel"), (window.confirmButton.text, window.cancelButton.text));
             Assert.True(PointerInput.Click(window.confirmButton));
             Engine.Step();
             Assert.Equal("Main Menu", SceneManager.GetActiveScene().name);

@@ -188,6 +188,7 @@ namespace Game.Tests
             Assert.True(PointerInput.Click(root.Q("LoadGameButton")));
             var names = Rows(screen).Children().Select(r => r.Q<Label>("SaveName").text).ToList();
             Assert.Equal(new[] { "newer", "older" }, names.Take(2));
+            Assert.Equal("Tuareg", Rows(screen)[0].Q<Label>("Scenario").text);
             Assert.DoesNotContain("junk", names);
             Assert.False(PointerInput.Click(screen.Q<Button>("Load__button")));
 
