@@ -130,12 +130,14 @@ public class GameScreenController : MonoBehaviour
     }
 
     /// <summary>
-    /// The game is saved as the current game, so the Main Menu's Continue goes on with it.
+    /// The game is saved as the current game, so the Main Menu's Continue goes on with it, and an online game is left.
     /// </summary>
     private void QuitToMainMenu()
     {
         SaveGamesManager.SaveGame("autoSave", _gestor.EscenarioActual.ToString(), _gestor.mapa, _gestor.jugadores, _gestor.Turno,
             _gestor.AccionesTurnoActual, _gestor.JugadorActual, _gestor.miJugador);
+        if (MultiplayerManager.Instance != null)
+            MultiplayerManager.Instance.DisconnectFromGame();
         SceneManager.LoadScene("Main Menu");
     }
 

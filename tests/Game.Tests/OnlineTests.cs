@@ -3,6 +3,7 @@ using System.Linq;
 using System.Reflection;
 using IngameDebugConsole;
 using Model;
+using UIControls;
 using Unity.Netcode;
 using Unity.Netcode.Transports.UTP;
 using Unity.Networking.Transport.Relay;
@@ -195,6 +196,28 @@ namespace Game.Tests
             client.Shutdown();
 
             Assert.Equal((2, true, 0UL), (left, Gestor.jugadores[1].esIA, Gestor.jugadores[1].localClientId));
+        }
+
+        [Fact]
+        public void QuittingAnOnlineGameLeavesItAndTheNextNewGameIsPlayedAlone()
+        {
+            Host();
+            Assert.True(Wait(() => Gestor.JugadorActual == 0));
+            var root = Object.FindObjectOfType<GameScreen>().GetComponent<UIDocument>().rootVisualElement;
+            Assert.True(PointerInput.Click(root.Q("ProgressBar")));
+            Assert.True(PointerInput.Click(root.Q("Quit__button")));
+            Assert.True(PointerInput.Click(root.Q<PopUpWindow>().confirmButton));
+            Engine.Step();
+            Assert.Equal(("Main Menu", false, false), (SceneManager.GetActiveScene().name, Multi.IsMulti, NetworkManager.Singleton.IsClient));
+
+            Log.Clear();
+            screen = Object.FindObjectOfType<UIDocument>().rootVisualElement;
+            Assert.True(PointerInput.Click(screen.Q("NewGameButton")));
+            Assert.True(PointerInput.Click(screen.Q("MayaPanel")));
+            Load(() => { Assert.True(PointerInput.Click(screen.Q<Button>("Generate__button"))); Engine.Step(); });
+            Assert.True(Wait(() => Gestor.JugadorActual == 0));
+            Assert.True(PlayUntil(() => Gestor.Turno == 1));
+            Assert.DoesNotContain(Log, l => l.Contains("Exception") || l.Contains("timed out"));
         }
 
         [Fact]
