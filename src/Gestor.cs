@@ -690,11 +690,12 @@ public class Gestor : MonoBehaviour, INotifyPropertyChanged
             puntosTotal += puntosJugador;
         }
         // The point total still reachable by the runner-up is their score plus every point not yet
-        // owned. If the leader already has more than that, nobody can catch up and the game ends.
+        // owned. If the leader already has more than that, nobody can catch up and the game ends;
+        // it also ends once no point is left unowned, a tie for the lead included.
         // Example: map worth 100, scores 40, 25 and 10 leave 25 unowned, so 25 + 25 = 50 and the
         // game goes on.
         PuntosParaGanar = penultimoPuntos + (puntosTotalMapa - puntosTotal);
-        if (penultimoPuntos + (puntosTotalMapa - puntosTotal) < maxPuntos)
+        if (penultimoPuntos + (puntosTotalMapa - puntosTotal) < maxPuntos || puntosTotal == puntosTotalMapa)
             finalPartida = true;
         else if (!_closeToWinWarned && maxPuntos >= PuntosParaGanar * .65f)
         {

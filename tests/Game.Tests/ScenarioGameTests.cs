@@ -54,11 +54,7 @@ namespace Game.Tests
         {
             Play(scenario, 3);
 
-            // A tie for the lead once every point is taken leaves nobody behind to catch up: the game plays on.
-            Assert.True(PlayUntil(() => Gestor.finalPartida || Gestor.PuntosParaGanar == Gestor.jugadores.Max(j => j.puntosJugador) + 1
-                && Gestor.jugadores.Sum(j => j.puntosJugador) == Gestor.mapa.damePuntosTotal()), State());
-            if (!Gestor.finalPartida)
-                return;
+            Assert.True(PlayToTheEnd(), State());
             var scores = Gestor.jugadores.Select(j => Gestor.mapa.damePuntosBando(j.bandoJugador)).ToList();
             Assert.Equal(scores.Max(), Gestor.DameGanador().puntosJugador);
             Assert.True(scores.Max() >= Gestor.PuntosParaGanar);

@@ -63,6 +63,30 @@ namespace Game.Tests
             Assert.Same(Human, Gestor.DameGanador());
         }
 
+        [Fact]
+        public void AFullBoardEndsTheGameOnATieAndTheEarlierPlayerWins()
+        {
+            Play(Scenario.Tuareg, 3);
+            var mapa = Gestor.mapa;
+            var last = Playable().First();
+            // The human, first and with the last cell, and the second player share the lead; the third has the rest.
+            int lead = (mapa.damePuntosTotal() + 2) / 3;
+            var needs = new[] { lead - mapa.damePuntos(last), lead };
+            foreach (var c in mapa.GetMapInfoHexesForSave().Keys.Where(c => c != last && mapa.damePuntos(c) > 0).OrderByDescending(mapa.damePuntos))
+            {
+                int j = System.Array.FindIndex(needs, n => n >= mapa.damePuntos(c));
+                if (j >= 0) needs[j] -= mapa.damePuntos(c);
+                mapa.ponBando(c, Gestor.jugadores[j >= 0 ? j : 2].bandoJugador);
+            }
+            Assert.Equal(new[] { 0, 0 }, needs);
+
+            Click(last);
+
+            Assert.True(Gestor.finalPartida);
+            Assert.Equal(Gestor.jugadores[0].puntosJugador, Gestor.jugadores[1].puntosJugador);
+            Assert.Same(Human, Gestor.DameGanador());
+        }
+
         [Theory]
         [InlineData(1)]
         [InlineData(2)]
