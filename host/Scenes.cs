@@ -61,7 +61,7 @@ public static partial class Scenes
     }
 
     /// <summary>Fills each Tile field left empty with a blank Tile named like the field, as the editor's assignments would.</summary>
-    static T WithTiles<T>(T component) where T : Component
+    public static T WithTiles<T>(T component) where T : Component
     {
         for (var type = component.GetType(); type != typeof(MonoBehaviour); type = type.BaseType)
             foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)

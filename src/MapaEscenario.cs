@@ -159,7 +159,7 @@ public abstract class MapaEscenario : Mapa
 
     /// <summary>
     /// Keeps the passable land in one piece: pieces cut off from the largest, if fewer than two
-    /// cells a player in all, are filled with mountains; more than that starts the map again.
+    /// cells a player in all, are filled with mountains; more than that starts the map again, from an empty tilemap.
     /// Then the camera is set from the highest cell.
     /// </summary>
     protected void unaSolaTierra(int numJugadores, params Tile[] montanas)
@@ -171,6 +171,7 @@ public abstract class MapaEscenario : Mapa
         if (aisladas >= numJugadores * 2)
         {
             Debug.Log("REINICIANDO CREACION DE MAPA");
+            tilemapTierra.ClearAllTiles();
             Inicia(numJugadores);
             return;
         }

@@ -12,14 +12,14 @@ namespace Game.Tests
     /// </summary>
     public class ScenarioMapTests : EngineTest
     {
-        static Mapa Genera(Type tipo)
+        static Mapa Genera(Type tipo, int seed = 1)
         {
             new GameObject("Main Camera", typeof(Camera), typeof(Camara)) { tag = "MainCamera" };
             var grid = new GameObject("Grid", typeof(Grid));
             new GameObject("TilemapTierra", typeof(Tilemap)).transform.SetParent(grid.transform);
-            var mapa = (Mapa)new GameObject("Gestor").AddComponent(tipo);
+            var mapa = Scenes.WithTiles((Mapa)new GameObject("Gestor").AddComponent(tipo));
             mapa.grid = grid.GetComponent<Grid>();
-            mapa.Inicia(2, 1);
+            mapa.Inicia(2, seed);
             return mapa;
         }
 
@@ -84,6 +84,17 @@ namespace Game.Tests
 
             Assert.NotEqual(0, piramides);
             Assert.Equal((valores.Count(v => v.y == 2) + piramides) / 3, piramides);
+        }
+
+        [Fact]
+        public void AMapDrawnAgainHasOneLandTilePerLandCell()
+        {
+            var celdas = Genera(typeof(MapaMaya), 44).GetMapInfoHexesForSave();
+
+            Assert.Contains("REINICIANDO CREACION DE MAPA", Log);
+            var tiles = UnityEngine.Object.FindObjectOfType<Tilemap>().Cells.ToList();
+            Assert.Equal(celdas.Count, tiles.Count);
+            Assert.All(tiles, c => Assert.True(celdas.ContainsKey(c)));
         }
 
         [Fact]
