@@ -161,23 +161,45 @@ namespace Hexamap
                     Take(Enumerable.Range(0, biomes.Count).OrderBy(b => biomes[b].OccupedCoords.Count - quota[b]).First(), Free(land));
             }
 
-            // A biome left short takes border cells of the neighbours above their share, those whose
-            // cells of the neighbour around them are all in one run, so it stays in one piece.
+            // A biome left short takes a border cell of a neighbour, one whose cells of that neighbour
+            // around it are all in one run, so both stay in one piece. The neighbour may take one in its
+            // turn from the next, along the shortest chain of biomes that ends at one above its share.
             bool OneRun(Coords cell, int o)
             {
                 var ring = cell.getNeighbours().Select(n => owner.TryGetValue(n, out var x) && x == o).ToArray();
                 return Enumerable.Range(0, 6).Count(i => ring[i] != ring[(i + 1) % 6]) <= 2;
             }
+            IEnumerable<Coords> Border(int b) => biomes[b].OccupedCoords.SelectMany(c => c.getNeighbours()).Distinct()
+                .Where(n => owner.TryGetValue(n, out var o) && o != b && OneRun(n, o));
             for (int b = 0; b < biomes.Count; b++)
                 while (biomes[b].OccupedCoords.Count < quota[b])
                 {
-                    var border = biomes[b].OccupedCoords.SelectMany(c => c.getNeighbours()).Distinct()
-                        .Where(n => owner.TryGetValue(n, out var o) && biomes[o].OccupedCoords.Count > quota[o] && OneRun(n, o)).ToList();
-                    if (border.Count == 0) break;
-                    var cell = border[RandomObject.Next(border.Count)];
-                    biomes[owner[cell]].OccupedCoords.Remove(cell);
-                    owner[cell] = b;
-                    biomes[b].OccupedCoords.Add(cell);
+                    var from = new Dictionary<int, int> { [b] = b };
+                    var queue = new Queue<int>(from.Keys);
+                    int end = -1;
+                    while (queue.Count > 0 && end < 0)
+                    {
+                        int x = queue.Dequeue();
+                        foreach (int o in Border(x).Select(n => owner[n]).Distinct().Where(o => !from.ContainsKey(o)).ToList())
+                        {
+                            from[o] = x;
+                            queue.Enqueue(o);
+                            if (biomes[o].OccupedCoords.Count > quota[o]) end = o;
+                        }
+                    }
+                    if (end < 0) break;
+                    // From the far end, so no biome of the chain is left with less than it had.
+                    int had = biomes[b].OccupedCoords.Count;
+                    for (int o = end; o != b; o = from[o])
+                    {
+                        var border = Border(from[o]).Where(n => owner[n] == o).ToList();
+                        if (border.Count == 0) break;
+                        var cell = border[RandomObject.Next(border.Count)];
+                        biomes[o].OccupedCoords.Remove(cell);
+                        owner[cell] = from[o];
+                        biomes[from[o]].OccupedCoords.Add(cell);
+                    }
+                    if (biomes[b].OccupedCoords.Count == had) break;
                 }
         }
 
