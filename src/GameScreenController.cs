@@ -24,36 +24,28 @@ public class GameScreenController : MonoBehaviour
 
     private void OnEnable()
     {
-        if (!_gameScreen) _gameScreen = GetComponent<GameScreen>();
-        if (!_gestor) _gestor = FindObjectOfType<Gestor>();
-        if (_gameScreen && _gestor)
-        {
-            _gestor.PropertyChanged += OnGestor_PropertyChanged;
-            _gestor.ShowMessage += OnGestor_ShowMessage;
-            _gestor.PasaTurno += OnGestor_PasaTurno;
-            _gestor.AutoSave += OnGestor_AutoSave;
-            _gameScreen.StartGameClicked += OnGameScreen_StartGameClicked;
-            _gameScreen.PauseButtonClicked += OnGameScreen_PauseButtonClicked;
-            _gameScreen.SaveButtonClicked += OnGameScreen_SaveButtonClicked;
-            _gameScreen.QuitButtonClicked += OnGameScreen_QuitButtonClicked;
-            _gameScreen.VisualElementsLoaded += OnGameScreen_VisualElementsLoaded;
-        }
+        _gestor.PropertyChanged += OnGestor_PropertyChanged;
+        _gestor.ShowMessage += OnGestor_ShowMessage;
+        _gestor.PasaTurno += OnGestor_PasaTurno;
+        _gestor.AutoSave += OnGestor_AutoSave;
+        _gameScreen.StartGameClicked += OnGameScreen_StartGameClicked;
+        _gameScreen.PauseButtonClicked += OnGameScreen_PauseButtonClicked;
+        _gameScreen.SaveButtonClicked += OnGameScreen_SaveButtonClicked;
+        _gameScreen.QuitButtonClicked += OnGameScreen_QuitButtonClicked;
+        _gameScreen.VisualElementsLoaded += OnGameScreen_VisualElementsLoaded;
     }
 
     private void OnDisable()
     {
-        if (_gameScreen && _gestor)
-        {
-            _gestor.PropertyChanged -= OnGestor_PropertyChanged;
-            _gestor.ShowMessage -= OnGestor_ShowMessage;
-            _gestor.PasaTurno -= OnGestor_PasaTurno;
-            _gestor.AutoSave -= OnGestor_AutoSave;
-            _gameScreen.StartGameClicked -= OnGameScreen_StartGameClicked;
-            _gameScreen.PauseButtonClicked -= OnGameScreen_PauseButtonClicked;
-            _gameScreen.SaveButtonClicked -= OnGameScreen_SaveButtonClicked;
-            _gameScreen.QuitButtonClicked -= OnGameScreen_QuitButtonClicked;
-            _gameScreen.VisualElementsLoaded -= OnGameScreen_VisualElementsLoaded;
-        }
+        _gestor.PropertyChanged -= OnGestor_PropertyChanged;
+        _gestor.ShowMessage -= OnGestor_ShowMessage;
+        _gestor.PasaTurno -= OnGestor_PasaTurno;
+        _gestor.AutoSave -= OnGestor_AutoSave;
+        _gameScreen.StartGameClicked -= OnGameScreen_StartGameClicked;
+        _gameScreen.PauseButtonClicked -= OnGameScreen_PauseButtonClicked;
+        _gameScreen.SaveButtonClicked -= OnGameScreen_SaveButtonClicked;
+        _gameScreen.QuitButtonClicked -= OnGameScreen_QuitButtonClicked;
+        _gameScreen.VisualElementsLoaded -= OnGameScreen_VisualElementsLoaded;
     }
 
     /// <summary>

@@ -8,7 +8,6 @@ namespace Model
         // Lobby data
         public const string Scenario = "Scenario";
         public const string OrderMode = "OrderMode";
-        public const string Difficulty = "Difficulty";
         // Join code of the host's relay, empty until the game starts
         public const string RelayCode = "RelayCode";
 

@@ -153,8 +153,6 @@ public class LobbyManager : MonoBehaviour
     {
         try
         {
-            // The difficulty picked on the screen waits in the new settings until they are applied.
-            SettingsManager.Instance.ApplyAndSaveChanges();
             var options = new CreateLobbyOptions
             {
                 Player = GetPlayer(),
@@ -163,7 +161,6 @@ public class LobbyManager : MonoBehaviour
                 {
                     { LobbyKeys.Scenario, new DataObject(DataObject.VisibilityOptions.Public, scenario.ToString()) },
                     { LobbyKeys.OrderMode, new DataObject(DataObject.VisibilityOptions.Public, orderMode.ToString()) },
-                    { LobbyKeys.Difficulty, new DataObject(DataObject.VisibilityOptions.Public, SettingsManager.Instance.DifficultyLevel.ToString()) },
                     { LobbyKeys.RelayCode, new DataObject(DataObject.VisibilityOptions.Member, string.Empty) }
                 }
             };

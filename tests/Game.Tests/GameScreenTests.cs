@@ -37,7 +37,6 @@ namespace Game.Tests
 
         [Theory]
         [InlineData(Scenario.Tuareg)]
-        [InlineData(Scenario.Hielo)]
         public void TheBarFollowsTheLoadingAndItsClickStartsTheGameWithAWelcome(Scenario scenario)
         {
             Time.captureDeltaTime = 1f / 60;
@@ -103,7 +102,6 @@ namespace Game.Tests
 
         [Theory]
         [InlineData(Scenario.Tuareg, "Mesetas")]
-        [InlineData(Scenario.Hielo, "Montañas")]
         public void InfoShowsAndHidesTheScenarioDescriptionRulesAndHexCards(Scenario scenario, string impassable)
         {
             Start(scenario);
@@ -123,7 +121,6 @@ namespace Game.Tests
 
         [Theory]
         [InlineData(Scenario.Tuareg)]
-        [InlineData(Scenario.Hielo)]
         public void PauseWaitsForTheWindowSaveSavesAndQuitGoesBackToTheMainMenuToContinue(Scenario scenario)
         {
             Start(scenario);

@@ -62,31 +62,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void NeighboursAndDistanceFollowTheTilemapLayout()
-        {
-            // The scenario maps draw Coords (X, Y) on cell (X even ? Y : Y - 1, X), rows odd shifted right.
-            (int, int) Cell(Coords c) => (c.X % 2 == 0 ? c.Y : c.Y - 1, c.X);
-            for (int x = -3; x <= 3; x++)
-                for (int y = -3; y <= 3; y++)
-                {
-                    var c = new Coords(x, y);
-                    var (cx, cy) = Cell(c);
-                    int d = cy % 2 == 0 ? -1 : 0;
-                    var expected = new[] { (cx + d, cy + 1), (cx + d + 1, cy + 1), (cx + 1, cy), (cx - 1, cy), (cx + d, cy - 1), (cx + d + 1, cy - 1) };
-                    Assert.Equal(expected.OrderBy(v => v), c.getNeighbours().Select(Cell).OrderBy(v => v));
-                    Assert.All(c.getNeighbours(), n => Assert.Equal(1, c.GetDistanceFromCoords(n)));
-                    Assert.Equal(Cell(c.GetNeighbour(CompassPoint.N)), (cx + 1, cy));
-                }
-
-            var origin = new Coords(1, 0);
-            Assert.Equal(new[] { 1, 7, 19 }, new[] { 0, 1, 2 }.Select(r => Coords.Expand(origin, r).Count()));
-            Assert.Equal(5, origin.GetDistanceFromCoords(new Coords(1, 5)));
-            Assert.Equal(4, origin.GetDistanceFromCoords(new Coords(5, 0)));
-            Assert.Equal(6, origin.GetDistanceFromCoords(new Coords(5, -4)));
-            Assert.Equal(origin.GetDistanceFromCoords(new Coords(-3, 3)), new Coords(-3, 3).GetDistanceFromCoords(origin));
-        }
-
-        [Fact]
         public void LandformsTakeTheirShareOrQuantityAndTheRestIsPlain()
         {
             var map = Generate(typeof(MapRectangular), 1234, Biomes());

@@ -50,7 +50,7 @@ namespace Game.Tests
             Assert.True(Wait(() => AuthenticationService.Instance.IsSignedIn && screen.Q<ListView>("LobbiesListView").itemsSource != null));
         }
 
-        /// <summary>Creates a lobby on the screen: the scenario, "Sala", the players and order given, difficulty Difícil.</summary>
+        /// <summary>Creates a lobby on the screen: the scenario, "Sala", the players and order given.</summary>
         Lobby Create(string scenario, string players, int order)
         {
             Assert.True(PointerInput.Click(screen.Q<Button>("ShowCreateLobby__button")));
@@ -58,7 +58,6 @@ namespace Game.Tests
             screen.Q<TextField>("LobbyName__field").value = "Sala";
             screen.Q<DropdownField>("Players__dropDown").value = players;
             screen.Q<DropdownField>("Order__dropDown").index = order;
-            screen.Q<DropdownField>("IALevel__DropdownField").value = "Difícil";
             Assert.True(PointerInput.Click(screen.Q<Button>("CreateLobby__button")));
             Assert.True(Wait(() => Lobbies.GetJoinedLobby() != null));
             return Lobbies.GetJoinedLobby();
@@ -87,7 +86,7 @@ namespace Game.Tests
             var lobby = Create("Maya", "4", 1);
             Assert.True(Shown(screen.Q("JoinedLobbyContent")) && !Shown(screen.Q("LobbyListContent")));
             Assert.Equal(("Sala", "Maya", "1/4"), (Text("LobbyName__label"), Text("JoinedLobbyScenario__label"), Text("JoinedLobbyPlayers__label")));
-            Assert.Equal(("ByScoreOrder", "Dificil"), (lobby.Data[LobbyKeys.OrderMode].Value, lobby.Data[LobbyKeys.Difficulty].Value));
+            Assert.Equal("ByScoreOrder", lobby.Data[LobbyKeys.OrderMode].Value);
             Assert.Equal(new[] { "10" }, Rows("JoinedLobbyContent", "Score__label"));
 
             LobbyService.Instance.JoinLobbyByIdAsync(lobby.Id, new JoinLobbyByIdOptions { Player = Other("second", 5) });
