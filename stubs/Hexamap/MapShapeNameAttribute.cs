@@ -1,4 +1,4 @@
-// Stand-in for the Hexamap library's MapShapeName attribute: the name a map shape goes by.
+// Stand-in for the Hexamap library's MapShapeName attribute: the name a map shape goes by (nothing here reads it).
 using System;
 
 namespace Hexamap
@@ -6,11 +6,8 @@ namespace Hexamap
     [AttributeUsage(AttributeTargets.Class, Inherited = false)]
     public class MapShapeNameAttribute : Attribute
     {
-        public string Name { get; }
-
         public MapShapeNameAttribute(string name)
         {
-            Name = name;
         }
     }
 }
