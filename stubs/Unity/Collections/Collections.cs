@@ -4,11 +4,7 @@ namespace Unity.Collections
     /// <summary>How long a native buffer lives. Buffers here are managed arrays, so it is only a label.</summary>
     public enum Allocator
     {
-        Invalid,
-        None,
-        Temp,
-        TempJob,
-        Persistent
+        Temp
     }
 }
 

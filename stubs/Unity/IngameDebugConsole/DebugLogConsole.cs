@@ -16,8 +16,6 @@ namespace IngameDebugConsole
             commands[command] = (method, instance);
         }
 
-        public static void RemoveCommand(string command) => commands.Remove(command);
-
         /// <summary>Runs a command line such as "SetScore 10", converting each argument to the parameter's type.</summary>
         public static void ExecuteCommand(string commandLine)
         {

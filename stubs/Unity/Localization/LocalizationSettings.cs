@@ -8,7 +8,7 @@ using UnityEngine.Localization.Tables;
 
 namespace UnityEngine.Localization.Settings
 {
-    public enum FallbackBehavior { UseProjectSettings, DontUseFallback, UseFallback }
+    public enum FallbackBehavior { UseProjectSettings, DontUseFallback }
 
     public class LocalizationSettings
     {
@@ -50,11 +50,6 @@ namespace UnityEngine.Localization.Settings
 
         public event Action<Locale> OnSelectedLocaleChanged;
         internal void Reset() { selected = null; OnSelectedLocaleChanged = null; }
-        public static event Action<Locale> SelectedLocaleChanged
-        {
-            add => Instance.OnSelectedLocaleChanged += value;
-            remove => Instance.OnSelectedLocaleChanged -= value;
-        }
     }
 
     public class LocalesProvider

@@ -15,7 +15,6 @@ namespace Unity.Netcode
     public interface IReaderWriter
     {
         bool IsReader { get; }
-        bool IsWriter { get; }
         FastBufferReader GetFastBufferReader();
         FastBufferWriter GetFastBufferWriter();
     }
@@ -26,7 +25,6 @@ namespace Unity.Netcode
         readonly TReaderWriter m_Implementation;
         internal BufferSerializer(TReaderWriter implementation) { m_Implementation = implementation; }
         public bool IsReader => m_Implementation.IsReader;
-        public bool IsWriter => m_Implementation.IsWriter;
         public FastBufferReader GetFastBufferReader() => m_Implementation.GetFastBufferReader();
         public FastBufferWriter GetFastBufferWriter() => m_Implementation.GetFastBufferWriter();
     }
@@ -36,7 +34,6 @@ namespace Unity.Netcode
         readonly FastBufferReader m_Reader;
         internal BufferSerializerReader(FastBufferReader reader) { m_Reader = reader; }
         public bool IsReader => true;
-        public bool IsWriter => false;
         public FastBufferReader GetFastBufferReader() => m_Reader;
         public FastBufferWriter GetFastBufferWriter() =>
             throw new InvalidOperationException("Cannot retrieve a FastBufferWriter from a serializer where IsWriter = false");
@@ -47,7 +44,6 @@ namespace Unity.Netcode
         readonly FastBufferWriter m_Writer;
         internal BufferSerializerWriter(FastBufferWriter writer) { m_Writer = writer; }
         public bool IsReader => false;
-        public bool IsWriter => true;
         public FastBufferReader GetFastBufferReader() =>
             throw new InvalidOperationException("Cannot retrieve a FastBufferReader from a serializer where IsReader = false");
         public FastBufferWriter GetFastBufferWriter() => m_Writer;
@@ -96,11 +92,9 @@ namespace Unity.Netcode
     {
         readonly byte[] m_Buffer;
 
-        public FastBufferReader(byte[] buffer, Allocator allocator) { m_Buffer = (byte[])buffer.Clone(); }
         public FastBufferReader(FastBufferWriter writer, Allocator allocator) { m_Buffer = writer.ToArray(); }
 
         public int Position { get; private set; }
-        public int Length => m_Buffer.Length;
 
         public void ReadValueSafe<T>(out T value) where T : unmanaged
         {

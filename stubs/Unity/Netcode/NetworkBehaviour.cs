@@ -9,8 +9,6 @@ namespace Unity.Netcode
     public abstract class NetworkBehaviour : MonoBehaviour
     {
         public NetworkManager NetworkManager => NetworkManager.Singleton;
-        public bool IsServer => NetworkManager != null && NetworkManager.IsServer;
-        public bool IsClient => NetworkManager != null && NetworkManager.IsClient;
         public bool IsHost => NetworkManager != null && NetworkManager.IsHost;
         public bool IsSpawned => SpawnManager != null;
         internal NetworkManager SpawnManager;

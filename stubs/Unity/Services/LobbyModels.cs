@@ -36,19 +36,19 @@ namespace Unity.Services.Lobbies.Models
         public DateTime Joined { get; internal set; }
     }
 
-    /// <summary>Lobby data: Public is seen by everyone, Member by the lobby's players, Private by its host.</summary>
+    /// <summary>Lobby data: Public is seen by everyone, Member by the lobby's players.</summary>
     public class DataObject
     {
-        public enum VisibilityOptions { Public, Member, Private }
+        public enum VisibilityOptions { Public, Member }
         public DataObject(VisibilityOptions visibility, string value = null) { Visibility = visibility; Value = value; }
         public VisibilityOptions Visibility { get; }
         public string Value { get; }
     }
 
-    /// <summary>Player data: Public is seen by everyone, Member by the lobby's players, Private by that player.</summary>
+    /// <summary>Player data: Public is seen by everyone, Member by the lobby's players.</summary>
     public class PlayerDataObject
     {
-        public enum VisibilityOptions { Public, Member, Private }
+        public enum VisibilityOptions { Public, Member }
         public PlayerDataObject(VisibilityOptions visibility, string value = null) { Visibility = visibility; Value = value; }
         public VisibilityOptions Visibility { get; }
         public string Value { get; }
@@ -57,7 +57,7 @@ namespace Unity.Services.Lobbies.Models
     public class QueryFilter
     {
         public enum FieldOptions { AvailableSlots, MaxPlayers }
-        public enum OpOptions { EQ, NE, LT, LE, GT, GE }
+        public enum OpOptions { EQ, NE, LT, LE, GT }
         public QueryFilter(FieldOptions field, string value, OpOptions op) { Field = field; Value = value; Op = op; }
         public FieldOptions Field { get; }
         public string Value { get; }
@@ -66,7 +66,7 @@ namespace Unity.Services.Lobbies.Models
 
     public class QueryOrder
     {
-        public enum FieldOptions { Created, AvailableSlots }
+        public enum FieldOptions { Created }
         public QueryOrder(bool asc, FieldOptions field) { Asc = asc; Field = field; }
         public bool Asc { get; }
         public FieldOptions Field { get; }
@@ -90,11 +90,6 @@ namespace Unity.Services.Lobbies
     }
 
     public class JoinLobbyByIdOptions
-    {
-        public Player Player { get; set; }
-    }
-
-    public class JoinLobbyByCodeOptions
     {
         public Player Player { get; set; }
     }

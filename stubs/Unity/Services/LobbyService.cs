@@ -71,10 +71,6 @@ namespace Unity.Services.Lobbies
         public Task<Lobby> JoinLobbyByIdAsync(string lobbyId, JoinLobbyByIdOptions options = null) =>
             ServiceRequest.Answer(() => Join(Find(lobbyId), options?.Player));
 
-        public Task<Lobby> JoinLobbyByCodeAsync(string lobbyCode, JoinLobbyByCodeOptions options = null) =>
-            ServiceRequest.Answer(() => Join(m_Lobbies.FirstOrDefault(l => l.LobbyCode == lobbyCode)
-                ?? throw Error(LobbyExceptionReason.LobbyNotFound, $"No lobby has the code {lobbyCode}"), options?.Player));
-
         /// <summary>Joins the oldest open lobby that has room and matches the filters.</summary>
         public Task<Lobby> QuickJoinLobbyAsync(QuickJoinLobbyOptions options = null) => ServiceRequest.Answer(() =>
         {
@@ -122,8 +118,6 @@ namespace Unity.Services.Lobbies
                 lobby.HostId = lobby.Players[0].Id;
             return true;
         });
-
-        public Task DeleteLobbyAsync(string lobbyId) => ServiceRequest.Answer(() => m_Lobbies.Remove(Find(lobbyId)));
 
         public Task SendHeartbeatPingAsync(string lobbyId) => ServiceRequest.Answer(() => m_Heartbeats[Find(lobbyId).Id] = Time.time);
 

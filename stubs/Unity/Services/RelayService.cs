@@ -100,12 +100,10 @@ namespace Unity.Services.Relay.Models
     public class JoinAllocation
     {
         public Guid AllocationId { get; }
-        public byte[] ConnectionData { get; }
         public byte[] HostConnectionData { get; }
         internal JoinAllocation(Guid allocationId, byte[] hostConnectionData)
         {
             AllocationId = allocationId;
-            ConnectionData = allocationId.ToByteArray();
             HostConnectionData = hostConnectionData;
         }
     }

@@ -11,7 +11,6 @@ namespace Unity.Services.Core
     public enum ServicesInitializationState
     {
         Uninitialized,
-        Initializing,
         Initialized
     }
 

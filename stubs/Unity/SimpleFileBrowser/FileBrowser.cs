@@ -6,11 +6,10 @@ namespace SimpleFileBrowser
 {
     public static class FileBrowser
     {
-        public enum PickMode { Files, Folders, FilesAndFolders }
+        public enum PickMode { Folders }
 
         /// <summary>Stand-in only: the paths the next dialog picks; null cancels it. Each dialog uses it up.</summary>
         public static string[] NextPick { get; set; }
-        public static bool IsOpen { get; private set; }
         public static bool Success { get; private set; }
         public static string[] Result { get; private set; }
 
@@ -18,14 +17,12 @@ namespace SimpleFileBrowser
         public static IEnumerator WaitForLoadDialog(PickMode pickMode, bool allowMultiSelection = false, string initialPath = null,
             string initialFilename = null, string title = "Load", string loadButtonText = "Select")
         {
-            IsOpen = true;
             Success = false;
             Result = null;
             yield return null;
             Result = NextPick;
             Success = Result != null && Result.Length > 0;
             NextPick = null;
-            IsOpen = false;
         }
     }
 }

@@ -3,8 +3,5 @@ using UnityEngine;
 
 namespace TMPro
 {
-    public class TextMeshProUGUI : MonoBehaviour
-    {
-        public string text { get; set; }
-    }
+    public class TextMeshProUGUI : MonoBehaviour { }
 }
