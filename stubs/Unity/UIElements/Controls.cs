@@ -1,5 +1,5 @@
 // Stand-in for UI Toolkit's controls: TextElement, Label, Button and Clickable, the value fields (TextField, IntegerField,
-// Toggle, DropdownField, EnumField), ProgressBar, ScrollView and ListView.
+// DropdownField, EnumField), ProgressBar, ScrollView and ListView.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -10,7 +10,6 @@ namespace UnityEngine.UIElements
 {
     public class TextElement : VisualElement
     {
-        public new class UxmlTraits : VisualElement.UxmlTraits { }
         public virtual string text { get; set; } = "";
         internal override void ApplyUxmlAttributes(IUxmlAttributes bag)
         {
@@ -29,15 +28,12 @@ namespace UnityEngine.UIElements
     public class Clickable : Manipulator
     {
         public event Action clicked;
-        public event Action<EventBase> clickedWithEventInfo;
         public Clickable(Action handler) { clicked = handler; }
-        public Clickable(Action<EventBase> handler) { clickedWithEventInfo = handler; }
         protected override void RegisterCallbacksOnTarget() => target.RegisterCallback<ClickEvent>(OnClick);
         protected override void UnregisterCallbacksFromTarget() => target.UnregisterCallback<ClickEvent>(OnClick);
         void OnClick(ClickEvent evt)
         {
             if (!target.enabledInHierarchy) return;
-            clickedWithEventInfo?.Invoke(evt);
             clicked?.Invoke();
         }
     }
@@ -46,7 +42,7 @@ namespace UnityEngine.UIElements
     {
         Clickable clickableManipulator;
         public Button() : this(null) { }
-        public Button(Action clickEvent) { clickable = new Clickable(clickEvent); focusable = true; }
+        public Button(Action clickEvent) { clickable = new Clickable(clickEvent); }
 
         /// <summary>Replacing it drops the old one's handlers.</summary>
         public Clickable clickable
@@ -70,12 +66,10 @@ namespace UnityEngine.UIElements
     /// <summary>A labelled control holding a value; setting a different value sends a ChangeEvent that bubbles up.</summary>
     public abstract class BaseField<TValueType> : VisualElement, INotifyValueChanged<TValueType>
     {
-        public new class UxmlTraits : VisualElement.UxmlTraits { }
         TValueType current;
 
         protected BaseField(string label, VisualElement visualInput)
         {
-            focusable = true;
             labelElement = new Label();
             this.label = label;
             if (visualInput != null) hierarchy.Add(visualInput);
@@ -144,30 +138,12 @@ namespace UnityEngine.UIElements
         public IntegerField(string label) : base(label, null) { }
     }
 
-    /// <summary>A click flips its value.</summary>
-    public class Toggle : BaseField<bool>
-    {
-        public Toggle() : this(null) { }
-        public Toggle(string label) : base(label, null) { RegisterCallback<ClickEvent>(_ => { if (enabledInHierarchy) value = !value; }); }
-        public string text { get; set; }
-        internal override void ApplyUxmlAttributes(IUxmlAttributes bag)
-        {
-            base.ApplyUxmlAttributes(bag);
-            if (bag.TryGetAttributeValue("text", out var t)) text = t;
-        }
-    }
-
     /// <summary>A choice among strings: index and value follow each other; a new value raises ChangeEvent&lt;string&gt;.</summary>
     public class DropdownField : BaseField<string>
     {
         int selected = -1;
         public DropdownField() : this(null) { }
         public DropdownField(string label) : base(label, null) { }
-        public DropdownField(string label, List<string> choices, int defaultIndex) : this(label)
-        {
-            this.choices = choices;
-            index = defaultIndex;
-        }
 
         public virtual List<string> choices { get; set; } = new List<string>();
         public string text => value;
@@ -204,12 +180,9 @@ namespace UnityEngine.UIElements
     public class EnumField : BaseField<Enum>
     {
         public EnumField() : this(null, null) { }
-        public EnumField(Enum defaultValue) : this(null, defaultValue) { }
         public EnumField(string label, Enum defaultValue = null) : base(label, null) { if (defaultValue != null) Init(defaultValue); }
-        public Type type { get; private set; }
         public void Init(Enum defaultValue)
         {
-            type = defaultValue.GetType();
             SetValueWithoutNotify(defaultValue);
         }
 
@@ -226,8 +199,6 @@ namespace UnityEngine.UIElements
     public class ProgressBar : VisualElement, INotifyValueChanged<float>
     {
         float current;
-        public float lowValue { get; set; }
-        public float highValue { get; set; } = 100;
         public string title { get; set; }
         public float value
         {
@@ -247,9 +218,7 @@ namespace UnityEngine.UIElements
         internal override void ApplyUxmlAttributes(IUxmlAttributes bag)
         {
             base.ApplyUxmlAttributes(bag);
-            if (bag.TryGetAttributeValue("low-value", out var v)) lowValue = float.Parse(v, CultureInfo.InvariantCulture);
-            if (bag.TryGetAttributeValue("high-value", out v)) highValue = float.Parse(v, CultureInfo.InvariantCulture);
-            if (bag.TryGetAttributeValue("value", out v)) current = float.Parse(v, CultureInfo.InvariantCulture);
+            if (bag.TryGetAttributeValue("value", out var v)) current = float.Parse(v, CultureInfo.InvariantCulture);
             if (bag.TryGetAttributeValue("title", out v)) title = v;
         }
     }
@@ -269,8 +238,6 @@ namespace UnityEngine.UIElements
         public Vector2 scrollOffset { get; set; }
     }
 
-    public enum SelectionType { None, Single, Multiple }
-
     /// <summary>
     /// A list that makes a row with makeItem for every item of itemsSource and binds it with bindItem, keeping rows
     /// across refreshes. A click on a row selects it; a second click (clickCount 2) chooses it.
@@ -289,9 +256,6 @@ namespace UnityEngine.UIElements
 
         public Func<VisualElement> makeItem { get; set; }
         public Action<VisualElement, int> bindItem { get; set; }
-        public Action<VisualElement, int> unbindItem { get; set; }
-        public Action<VisualElement> destroyItem { get; set; }
-        public SelectionType selectionType { get; set; } = SelectionType.Single;
 
         /// <summary>Setting it refreshes the rows.</summary>
         public IList itemsSource
@@ -303,11 +267,6 @@ namespace UnityEngine.UIElements
         public event Action<IEnumerable<object>> itemsChosen;
         public event Action<IEnumerable<object>> selectionChanged;
 
-        public int selectedIndex
-        {
-            get => selected;
-            set => SetSelection(value);
-        }
         public object selectedItem => selected >= 0 ? source[selected] : null;
         public IEnumerable<object> selectedItems => selected >= 0 ? new[] { source[selected] } : new object[0];
 
@@ -330,25 +289,14 @@ namespace UnityEngine.UIElements
             var rows = scrollView.contentContainer;
             while (rows.childCount > count)
             {
-                var row = rows[rows.childCount - 1];
-                unbindItem?.Invoke(row, rows.childCount - 1);
                 rows.RemoveAt(rows.childCount - 1);
-                destroyItem?.Invoke(row);
             }
             while (rows.childCount < count) rows.Add(makeItem());
             for (int i = 0; i < count; i++) bindItem?.Invoke(rows[i], i);
         }
 
-        /// <summary>Makes every row anew.</summary>
-        public void Rebuild()
-        {
-            scrollView.Clear();
-            RefreshItems();
-        }
-
         void OnClick(ClickEvent evt)
         {
-            if (selectionType == SelectionType.None) return;
             var rows = scrollView.contentContainer;
             var row = evt.target as VisualElement;
             while (row != null && row.parent != rows) row = row.parent;

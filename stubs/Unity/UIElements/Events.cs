@@ -9,10 +9,7 @@ namespace UnityEngine.UIElements
     public enum TrickleDown { NoTrickleDown, TrickleDown }
     public enum PropagationPhase { None, TrickleDown, AtTarget, BubbleUp }
 
-    public interface IEventHandler
-    {
-        void SendEvent(EventBase e);
-    }
+    public interface IEventHandler { }
 
     public abstract class EventBase : IDisposable
     {
@@ -22,46 +19,23 @@ namespace UnityEngine.UIElements
         public bool bubbles { get; protected set; } = true;
         public bool tricklesDown { get; protected set; } = true;
         public bool isPropagationStopped { get; private set; }
-        public bool isImmediatePropagationStopped { get; private set; }
-        public bool isDefaultPrevented { get; private set; }
-        public long timestamp { get; } = (long)(Time.realtimeSinceStartup * 1000);
 
         public void StopPropagation() => isPropagationStopped = true;
-        public void StopImmediatePropagation() => isPropagationStopped = isImmediatePropagationStopped = true;
-        public void PreventDefault() => isDefaultPrevented = true;
         public void Dispose() { }
     }
 
-    public abstract class EventBase<T> : EventBase where T : EventBase<T>, new()
-    {
-        /// <summary>A new event (the engine pools them; here each is fresh).</summary>
-        public static T GetPooled() => new T();
-    }
+    public abstract class EventBase<T> : EventBase where T : EventBase<T>, new() { }
 
     public abstract class PointerEventBase<T> : EventBase<T> where T : PointerEventBase<T>, new()
     {
-        public int pointerId { get; set; }
-        public string pointerType { get; set; } = "mouse";
-        public int button { get; set; }
         public int clickCount { get; set; }
-        public Vector3 position { get; set; }
-        public Vector3 localPosition { get; set; }
-        public Vector3 deltaPosition { get; set; }
     }
 
-    public abstract class MouseEventBase<T> : EventBase<T> where T : MouseEventBase<T>, new()
-    {
-        public int button { get; set; }
-        public int clickCount { get; set; }
-        public Vector2 mousePosition { get; set; }
-        public Vector2 localMousePosition { get; set; }
-        public Vector2 mouseDelta { get; set; }
-    }
+    public abstract class MouseEventBase<T> : EventBase<T> where T : MouseEventBase<T>, new() { }
 
     public sealed class ClickEvent : PointerEventBase<ClickEvent> { }
     public sealed class PointerDownEvent : PointerEventBase<PointerDownEvent> { }
     public sealed class PointerUpEvent : PointerEventBase<PointerUpEvent> { }
-    public sealed class PointerMoveEvent : PointerEventBase<PointerMoveEvent> { }
     public sealed class PointerEnterEvent : PointerEventBase<PointerEnterEvent> { public PointerEnterEvent() { bubbles = false; } }
     public sealed class PointerLeaveEvent : PointerEventBase<PointerLeaveEvent> { public PointerLeaveEvent() { bubbles = false; } }
     public sealed class MouseEnterEvent : MouseEventBase<MouseEnterEvent> { public MouseEnterEvent() { bubbles = false; } }
@@ -81,9 +55,6 @@ namespace UnityEngine.UIElements
             new GeometryChangedEvent { oldRect = oldRect, newRect = newRect };
     }
 
-    public sealed class FocusEvent : EventBase<FocusEvent> { public FocusEvent() { bubbles = tricklesDown = false; } }
-    public sealed class BlurEvent : EventBase<BlurEvent> { public BlurEvent() { bubbles = tricklesDown = false; } }
-
     public sealed class ChangeEvent<T> : EventBase<ChangeEvent<T>>
     {
         public T previousValue { get; private set; }
@@ -94,7 +65,6 @@ namespace UnityEngine.UIElements
 
     public interface INotifyValueChanged<T>
     {
-        T value { get; set; }
         void SetValueWithoutNotify(T newValue);
     }
 
@@ -104,13 +74,6 @@ namespace UnityEngine.UIElements
         {
             if (control is not VisualElement ve) return false;
             ve.RegisterCallback(callback);
-            return true;
-        }
-
-        public static bool UnregisterValueChangedCallback<T>(this INotifyValueChanged<T> control, EventCallback<ChangeEvent<T>> callback)
-        {
-            if (control is not VisualElement ve) return false;
-            ve.UnregisterCallback(callback);
             return true;
         }
     }

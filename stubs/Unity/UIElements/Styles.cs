@@ -5,13 +5,12 @@ using System.Collections.Generic;
 namespace UnityEngine.UIElements
 {
     /// <summary>Null is an unset inline value: the stylesheets decide.</summary>
-    public enum StyleKeyword { Undefined, Null, Auto, None, Initial }
+    public enum StyleKeyword { Undefined, Null, Auto }
     public enum DisplayStyle { Flex, None }
     public enum Visibility { Visible, Hidden }
-    public enum FlexDirection { Column, ColumnReverse, Row, RowReverse }
-    public enum Wrap { NoWrap, Wrap, WrapReverse }
-    public enum Overflow { Visible, Hidden }
-    public enum Position { Relative, Absolute }
+    public enum FlexDirection { Column, Row }
+    public enum Wrap { Wrap }
+    public enum Overflow { Hidden }
     public enum LengthUnit { Pixel, Percent }
 
     public struct Length : IEquatable<Length>
@@ -19,8 +18,6 @@ namespace UnityEngine.UIElements
         public float value;
         public LengthUnit unit;
         public Length(float value, LengthUnit unit = LengthUnit.Pixel) { this.value = value; this.unit = unit; }
-        public static Length Percent(float value) => new Length(value, LengthUnit.Percent);
-        public static implicit operator Length(float value) => new Length(value);
         public static bool operator ==(Length a, Length b) => a.Equals(b);
         public static bool operator !=(Length a, Length b) => !a.Equals(b);
         public bool Equals(Length o) => value == o.value && unit == o.unit;
@@ -29,14 +26,7 @@ namespace UnityEngine.UIElements
         public override string ToString() => unit == LengthUnit.Percent ? value + "%" : value + "px";
     }
 
-    /// <summary>What the inline style values share: a value, or a keyword in its place.</summary>
-    public interface IStyleValue<T>
-    {
-        T value { get; set; }
-        StyleKeyword keyword { get; set; }
-    }
-
-    public struct StyleEnum<T> : IStyleValue<T>, IEquatable<StyleEnum<T>> where T : struct, IConvertible
+    public struct StyleEnum<T> : IEquatable<StyleEnum<T>> where T : struct, IConvertible
     {
         public T value { get; set; }
         public StyleKeyword keyword { get; set; }
@@ -52,7 +42,7 @@ namespace UnityEngine.UIElements
         public override string ToString() => keyword == StyleKeyword.Undefined ? value.ToString() : keyword.ToString();
     }
 
-    public struct StyleColor : IStyleValue<Color>, IEquatable<StyleColor>
+    public struct StyleColor : IEquatable<StyleColor>
     {
         public Color value { get; set; }
         public StyleKeyword keyword { get; set; }
@@ -68,7 +58,7 @@ namespace UnityEngine.UIElements
         public override string ToString() => keyword == StyleKeyword.Undefined ? value.ToString() : keyword.ToString();
     }
 
-    public struct StyleFloat : IStyleValue<float>, IEquatable<StyleFloat>
+    public struct StyleFloat : IEquatable<StyleFloat>
     {
         public float value { get; set; }
         public StyleKeyword keyword { get; set; }
@@ -76,26 +66,20 @@ namespace UnityEngine.UIElements
         public StyleFloat(StyleKeyword k) { value = 0; keyword = k; }
         public static implicit operator StyleFloat(float v) => new StyleFloat(v);
         public static implicit operator StyleFloat(StyleKeyword k) => new StyleFloat(k);
-        public static bool operator ==(StyleFloat a, StyleFloat b) => a.Equals(b);
-        public static bool operator !=(StyleFloat a, StyleFloat b) => !a.Equals(b);
         public bool Equals(StyleFloat o) => keyword == o.keyword && value == o.value;
         public override bool Equals(object o) => o is StyleFloat s && Equals(s);
         public override int GetHashCode() => HashCode.Combine(value, keyword);
         public override string ToString() => keyword == StyleKeyword.Undefined ? value.ToString() : keyword.ToString();
     }
 
-    public struct StyleLength : IStyleValue<Length>, IEquatable<StyleLength>
+    public struct StyleLength : IEquatable<StyleLength>
     {
         public Length value { get; set; }
         public StyleKeyword keyword { get; set; }
         public StyleLength(Length v) { value = v; keyword = StyleKeyword.Undefined; }
-        public StyleLength(float v) : this(new Length(v)) { }
         public StyleLength(StyleKeyword k) { value = default; keyword = k; }
         public static implicit operator StyleLength(Length v) => new StyleLength(v);
-        public static implicit operator StyleLength(float v) => new StyleLength(v);
         public static implicit operator StyleLength(StyleKeyword k) => new StyleLength(k);
-        public static bool operator ==(StyleLength a, StyleLength b) => a.Equals(b);
-        public static bool operator !=(StyleLength a, StyleLength b) => !a.Equals(b);
         public bool Equals(StyleLength o) => keyword == o.keyword && value == o.value;
         public override bool Equals(object o) => o is StyleLength s && Equals(s);
         public override int GetHashCode() => HashCode.Combine(value, keyword);
@@ -108,14 +92,13 @@ namespace UnityEngine.UIElements
         public static Background FromSprite(Sprite s) => new Background { sprite = s };
     }
 
-    public struct StyleBackground : IStyleValue<Background>
+    public struct StyleBackground
     {
         public Background value { get; set; }
         public StyleKeyword keyword { get; set; }
         public StyleBackground(Background v) { value = v; keyword = StyleKeyword.Undefined; }
         public StyleBackground(Sprite v) : this(Background.FromSprite(v)) { }
         public StyleBackground(StyleKeyword k) { value = default; keyword = k; }
-        public static implicit operator StyleBackground(Background v) => new StyleBackground(v);
         public static implicit operator StyleBackground(StyleKeyword k) => new StyleBackground(k);
     }
 
@@ -126,15 +109,11 @@ namespace UnityEngine.UIElements
         StyleEnum<Visibility> visibility { get; set; }
         StyleFloat opacity { get; set; }
         StyleColor color { get; set; }
-        StyleColor backgroundColor { get; set; }
         StyleBackground backgroundImage { get; set; }
         StyleLength width { get; set; }
         StyleLength height { get; set; }
         StyleLength left { get; set; }
         StyleLength top { get; set; }
-        StyleLength right { get; set; }
-        StyleLength bottom { get; set; }
-        StyleEnum<Position> position { get; set; }
         StyleEnum<FlexDirection> flexDirection { get; set; }
         StyleEnum<Wrap> flexWrap { get; set; }
         StyleFloat flexGrow { get; set; }
@@ -147,15 +126,11 @@ namespace UnityEngine.UIElements
         public StyleEnum<Visibility> visibility { get; set; } = StyleKeyword.Null;
         public StyleFloat opacity { get; set; } = StyleKeyword.Null;
         public StyleColor color { get; set; } = StyleKeyword.Null;
-        public StyleColor backgroundColor { get; set; } = StyleKeyword.Null;
         public StyleBackground backgroundImage { get; set; } = StyleKeyword.Null;
         public StyleLength width { get; set; } = StyleKeyword.Null;
         public StyleLength height { get; set; } = StyleKeyword.Null;
         public StyleLength left { get; set; } = StyleKeyword.Null;
         public StyleLength top { get; set; } = StyleKeyword.Null;
-        public StyleLength right { get; set; } = StyleKeyword.Null;
-        public StyleLength bottom { get; set; } = StyleKeyword.Null;
-        public StyleEnum<Position> position { get; set; } = StyleKeyword.Null;
         public StyleEnum<FlexDirection> flexDirection { get; set; } = StyleKeyword.Null;
         public StyleEnum<Wrap> flexWrap { get; set; } = StyleKeyword.Null;
         public StyleFloat flexGrow { get; set; } = StyleKeyword.Null;
@@ -176,7 +151,6 @@ namespace UnityEngine.UIElements
                     case "opacity": opacity = float.Parse(v, System.Globalization.CultureInfo.InvariantCulture); break;
                     case "flex-grow": flexGrow = float.Parse(v, System.Globalization.CultureInfo.InvariantCulture); break;
                     case "flex-direction": flexDirection = v.StartsWith("row") ? FlexDirection.Row : FlexDirection.Column; break;
-                    case "position": position = v == "absolute" ? Position.Absolute : Position.Relative; break;
                     case "width": width = ParseLength(v); break;
                     case "height": height = ParseLength(v); break;
                     case "left": left = ParseLength(v); break;
@@ -198,8 +172,5 @@ namespace UnityEngine.UIElements
 namespace UnityEngine.UIElements.Experimental
 {
     /// <summary>Stand-in for the experimental animation easings (GameScreen names the namespace).</summary>
-    public static class Easing
-    {
-        public static float Linear(float t) => t;
-    }
+    public static class Easing { }
 }

@@ -2,7 +2,6 @@
 // TemplateContainer, StyleSheet, and the UxmlFactory / UxmlTraits / attribute descriptions custom controls declare.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
@@ -18,7 +17,6 @@ namespace UnityEngine.UIElements
 
     public class TemplateContainer : VisualElement
     {
-        public TemplateContainer() : this(null) { }
         public TemplateContainer(string templateId) { this.templateId = templateId; }
         public string templateId { get; }
     }
@@ -48,8 +46,6 @@ namespace UnityEngine.UIElements
             CloneTree(container);
             return container;
         }
-
-        public TemplateContainer CloneTree() => Instantiate();
 
         public void CloneTree(VisualElement target)
         {
@@ -137,7 +133,6 @@ namespace UnityEngine.UIElements
 
     public struct CreationContext
     {
-        public static readonly CreationContext Default = new CreationContext();
         internal CreationContext(VisualElement target, VisualTreeAsset visualTreeAsset) { this.target = target; this.visualTreeAsset = visualTreeAsset; }
         public VisualElement target { get; }
         public VisualTreeAsset visualTreeAsset { get; }
@@ -145,18 +140,12 @@ namespace UnityEngine.UIElements
 
     public interface IUxmlFactory
     {
-        string uxmlName { get; }
-        string uxmlNamespace { get; }
-        string uxmlQualifiedName { get; }
         VisualElement Create(IUxmlAttributes bag, CreationContext cc);
     }
 
     public class UxmlFactory<TCreatedType, TTraits> : IUxmlFactory where TCreatedType : VisualElement, new() where TTraits : UxmlTraits, new()
     {
         protected TTraits m_Traits = new TTraits();
-        public virtual string uxmlName => typeof(TCreatedType).Name;
-        public virtual string uxmlNamespace => typeof(TCreatedType).Namespace ?? "";
-        public virtual string uxmlQualifiedName => uxmlNamespace.Length == 0 ? uxmlName : uxmlNamespace + "." + uxmlName;
         public virtual VisualElement Create(IUxmlAttributes bag, CreationContext cc)
         {
             var ve = new TCreatedType();
@@ -165,22 +154,9 @@ namespace UnityEngine.UIElements
         }
     }
 
-    public class UxmlFactory<TCreatedType> : UxmlFactory<TCreatedType, VisualElement.UxmlTraits> where TCreatedType : VisualElement, new() { }
-
     public abstract class UxmlTraits
     {
         public virtual void Init(VisualElement ve, IUxmlAttributes bag, CreationContext cc) { }
-        public virtual IEnumerable<UxmlChildElementDescription> uxmlChildElementsDescription
-        {
-            get { yield return new UxmlChildElementDescription(typeof(VisualElement)); }
-        }
-    }
-
-    public class UxmlChildElementDescription
-    {
-        public UxmlChildElementDescription(Type t) { elementName = t.Name; elementNamespace = t.Namespace; }
-        public string elementName { get; }
-        public string elementNamespace { get; }
     }
 
     public abstract class UxmlAttributeDescription
@@ -207,23 +183,8 @@ namespace UnityEngine.UIElements
         protected override string Parse(string text) => text;
     }
 
-    public class UxmlIntAttributeDescription : TypedUxmlAttributeDescription<int>
-    {
-        protected override int Parse(string text) => int.Parse(text, CultureInfo.InvariantCulture);
-    }
-
-    public class UxmlFloatAttributeDescription : TypedUxmlAttributeDescription<float>
-    {
-        protected override float Parse(string text) => float.Parse(text, CultureInfo.InvariantCulture);
-    }
-
     public class UxmlBoolAttributeDescription : TypedUxmlAttributeDescription<bool>
     {
         protected override bool Parse(string text) => bool.Parse(text);
-    }
-
-    public class UxmlEnumAttributeDescription<T> : TypedUxmlAttributeDescription<T> where T : struct, Enum
-    {
-        protected override T Parse(string text) => Enum.Parse<T>(text, true);
     }
 }

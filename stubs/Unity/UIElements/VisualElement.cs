@@ -1,4 +1,4 @@
-// Stand-in for UI Toolkit's VisualElement: the element tree, classes, inline style, enabled state, focus, callbacks
+// Stand-in for UI Toolkit's VisualElement: the element tree, classes, inline style, enabled state, callbacks
 // and event dispatch, queries (Q, Query) and manipulators.
 using System;
 using System.Collections;
@@ -28,13 +28,9 @@ namespace UnityEngine.UIElements
             new List<(Type, Delegate, Action<EventBase>, TrickleDown)>();
         readonly InlineStyle inlineStyle = new InlineStyle();
         internal bool laidOut;
-        internal static VisualElement focused;
 
         public string name { get; set; }
-        public object userData { get; set; }
-        public string tooltip { get; set; }
         public PickingMode pickingMode { get; set; }
-        public bool focusable { get; set; }
         public IStyle style => inlineStyle;
         public VisualElementStyleSheetSet styleSheets { get; } = new VisualElementStyleSheetSet();
         public VisualElement parent { get; private set; }
@@ -44,15 +40,6 @@ namespace UnityEngine.UIElements
 
         /// <summary>The rectangle relative to the parent, set by the owning UIDocument's layout each frame.</summary>
         public Rect layout { get; internal set; }
-        public Rect worldBound
-        {
-            get
-            {
-                var r = layout;
-                for (var p = parent; p != null; p = p.parent) { r.x += p.layout.x; r.y += p.layout.y; }
-                return r;
-            }
-        }
 
         public bool enabledSelf { get; private set; } = true;
         public bool enabledInHierarchy => enabledSelf && (parent == null || parent.enabledInHierarchy);
@@ -60,8 +47,6 @@ namespace UnityEngine.UIElements
 
         // Children, through the content container.
         public void Add(VisualElement child) => contentContainer.hierarchy.Add(child);
-        public void Insert(int index, VisualElement element) => contentContainer.hierarchy.Insert(index, element);
-        public void Remove(VisualElement element) => contentContainer.hierarchy.Remove(element);
         public void RemoveAt(int index) => contentContainer.hierarchy.RemoveAt(index);
         public void Clear() => contentContainer.hierarchy.Clear();
         public int childCount => contentContainer.children.Count;
@@ -69,11 +54,6 @@ namespace UnityEngine.UIElements
         public VisualElement this[int index] => ElementAt(index);
         public int IndexOf(VisualElement element) => contentContainer.children.IndexOf(element);
         public IEnumerable<VisualElement> Children() => contentContainer.children.ToList();
-        public bool Contains(VisualElement child)
-        {
-            for (var p = child; p != null; p = p.parent) if (p == this) return true;
-            return false;
-        }
         public void RemoveFromHierarchy() => parent?.hierarchy.Remove(this);
 
         /// <summary>The element's own children, past any content container.</summary>
@@ -81,12 +61,8 @@ namespace UnityEngine.UIElements
         {
             readonly VisualElement owner;
             internal Hierarchy(VisualElement owner) { this.owner = owner; }
-            public VisualElement parent => owner.parent;
             public int childCount => owner.children.Count;
             public VisualElement this[int index] => owner.children[index];
-            public VisualElement ElementAt(int index) => owner.children[index];
-            public int IndexOf(VisualElement element) => owner.children.IndexOf(element);
-            public IEnumerable<VisualElement> Children() => owner.children.ToList();
             public void Add(VisualElement child) => Insert(owner.children.Count, child);
             public void Insert(int index, VisualElement child)
             {
@@ -114,14 +90,7 @@ namespace UnityEngine.UIElements
         public void AddToClassList(string className) { if (!classes.Contains(className)) classes.Add(className); }
         public void RemoveFromClassList(string className) => classes.Remove(className);
         public bool ClassListContains(string className) => classes.Contains(className);
-        public void EnableInClassList(string className, bool enable)
-        {
-            if (enable) AddToClassList(className);
-            else RemoveFromClassList(className);
-        }
-        public void ToggleInClassList(string className) => EnableInClassList(className, !ClassListContains(className));
         public void ClearClassList() => classes.Clear();
-        public IEnumerable<string> GetClasses() => classes.ToList();
 
         /// <summary>Whether the inline style shows the element: no display none on it or above it, and visibility
         /// (inherited from the nearest element that sets it) not hidden.</summary>
@@ -134,23 +103,6 @@ namespace UnityEngine.UIElements
                 if (visibility.keyword == StyleKeyword.Null) visibility = e.style.visibility;
             }
             return visibility != Visibility.Hidden;
-        }
-
-        // Focus.
-        public FocusController focusController { get; } = FocusController.instance;
-        public void Focus()
-        {
-            if (!focusable || !enabledInHierarchy || focused == this) return;
-            var old = focused;
-            focused = this;
-            if (old != null) old.SendEvent(new BlurEvent { target = old });
-            SendEvent(new FocusEvent { target = this });
-        }
-        public void Blur()
-        {
-            if (focused != this) return;
-            focused = null;
-            SendEvent(new BlurEvent { target = this });
         }
 
         // Callbacks and dispatch.
@@ -189,7 +141,6 @@ namespace UnityEngine.UIElements
             e.currentTarget = this;
             foreach (var c in callbacks.Where(c => c.phase == phase && c.type == e.GetType()).ToList())
             {
-                if (e.isImmediatePropagationStopped) return;
                 c.invoke(e);
             }
         }
@@ -200,32 +151,17 @@ namespace UnityEngine.UIElements
             if (bag.TryGetAttributeValue("name", out var value)) name = value;
             if (bag.TryGetAttributeValue("class", out value))
                 foreach (var c in value.Split(' ', StringSplitOptions.RemoveEmptyEntries)) AddToClassList(c);
-            if (bag.TryGetAttributeValue("tooltip", out value)) tooltip = value;
             if (bag.TryGetAttributeValue("picking-mode", out value)) pickingMode = Enum.Parse<PickingMode>(value, true);
-            if (bag.TryGetAttributeValue("focusable", out value)) focusable = bool.Parse(value);
             if (bag.TryGetAttributeValue("style", out value)) inlineStyle.Parse(value);
         }
 
         public override string ToString() => GetType().Name + " " + name;
     }
 
-    public sealed class FocusController
-    {
-        internal static readonly FocusController instance = new FocusController();
-        public VisualElement focusedElement => VisualElement.focused;
-    }
-
-    public sealed class VisualElementStyleSheetSet : IEnumerable<StyleSheet>
+    public sealed class VisualElementStyleSheetSet
     {
         readonly List<StyleSheet> sheets = new List<StyleSheet>();
-        public int count => sheets.Count;
-        public StyleSheet this[int index] => sheets[index];
         public void Add(StyleSheet styleSheet) { if (styleSheet != null && !sheets.Contains(styleSheet)) sheets.Add(styleSheet); }
-        public bool Remove(StyleSheet styleSheet) => sheets.Remove(styleSheet);
-        public bool Contains(StyleSheet styleSheet) => sheets.Contains(styleSheet);
-        public void Clear() => sheets.Clear();
-        public IEnumerator<StyleSheet> GetEnumerator() => sheets.GetEnumerator();
-        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
     public interface IManipulator
@@ -267,16 +203,9 @@ namespace UnityEngine.UIElements
     /// <summary>Q and Query: the element and its descendants, depth first, filtered by type, name and classes.</summary>
     public static class UQueryExtensions
     {
-        public static T Q<T>(this VisualElement e, string name = null, params string[] classes) where T : VisualElement =>
-            e.Query<T>(name, classes).First();
         public static T Q<T>(this VisualElement e, string name = null, string className = null) where T : VisualElement =>
             e.Query<T>(name, className).First();
-        public static VisualElement Q(this VisualElement e, string name = null, params string[] classes) => e.Q<VisualElement>(name, classes);
         public static VisualElement Q(this VisualElement e, string name = null, string className = null) => e.Q<VisualElement>(name, className);
-        public static UQueryBuilder<VisualElement> Query(this VisualElement e, string name = null, params string[] classes) =>
-            e.Query<VisualElement>(name, classes);
-        public static UQueryBuilder<VisualElement> Query(this VisualElement e, string name = null, string className = null) =>
-            e.Query<VisualElement>(name, className);
         public static UQueryBuilder<T> Query<T>(this VisualElement e, string name = null, params string[] classes) where T : VisualElement =>
             new UQueryBuilder<T>(e, x => (name == null || x.name == name) && classes.All(x.ClassListContains));
         public static UQueryBuilder<T> Query<T>(this VisualElement e, string name = null, string className = null) where T : VisualElement =>
@@ -287,17 +216,9 @@ namespace UnityEngine.UIElements
     {
         readonly VisualElement root;
         readonly Func<T, bool> match;
-        public UQueryBuilder(VisualElement root) : this(root, null) { }
         internal UQueryBuilder(VisualElement root, Func<T, bool> match) { this.root = root; this.match = match ?? (_ => true); }
 
-        public UQueryBuilder<T> Where(Func<T, bool> selectorPredicate)
-        {
-            var m = match;
-            return new UQueryBuilder<T>(root, x => m(x) && selectorPredicate(x));
-        }
-        public UQueryBuilder<T> Build() => this;
         public T First() => Matches().FirstOrDefault();
-        public T AtIndex(int index) => Matches().ElementAtOrDefault(index);
         public List<T> ToList() => Matches().ToList();
         public void ForEach(Action<T> funcCall) { foreach (var x in ToList()) funcCall(x); }
         public IEnumerator<T> GetEnumerator() => ToList().GetEnumerator();
