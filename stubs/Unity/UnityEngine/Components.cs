@@ -1,5 +1,5 @@
 // Stand-in for the engine's built-in components: Camera (orthographic), Renderer/SpriteRenderer, Sprite, Animator
-// (records parameters and triggers) and Grid with a hexagonal point-top cell layout; no drawing is done.
+// (records triggers) and Grid with a hexagonal point-top cell layout; no drawing is done.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -8,12 +8,7 @@ namespace UnityEngine
 {
     public class Camera : Behaviour
     {
-        public bool orthographic { get; set; } = true;
         public float orthographicSize { get; set; } = 5f;
-        public Color backgroundColor { get; set; }
-        public float aspect => (float)Screen.width / Screen.height;
-        public int pixelWidth => Screen.width;
-        public int pixelHeight => Screen.height;
         /// <summary>The first enabled camera tagged MainCamera.</summary>
         public static Camera main => GameObject.FindGameObjectsWithTag("MainCamera").Select(g => g.GetComponent<Camera>()).FirstOrDefault(c => c != null && c.enabled);
 
@@ -37,49 +32,31 @@ namespace UnityEngine
     public class Material : Object
     {
         public Color color { get; set; } = Color.white;
-        readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
-        public void SetColor(string name, Color value) { colors[name] = value; if (name == "_Color") color = value; }
-        public Color GetColor(string name) => colors.TryGetValue(name, out var c) ? c : Color.white;
+        public void SetColor(string name, Color value) { if (name == "_Color") color = value; }
     }
 
     public class Renderer : Component
     {
-        public bool enabled { get; set; } = true;
         public int sortingOrder { get; set; }
-        public string sortingLayerName { get; set; }
         public Material material { get; set; } = new Material();
     }
 
     public class SpriteRenderer : Renderer
     {
-        public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
-        public bool flipX { get; set; }
-        public bool flipY { get; set; }
     }
 
     public class Animator : Behaviour
     {
-        readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
         /// <summary>Triggers set and not yet consumed, in order.</summary>
         public readonly List<string> Triggers = new List<string>();
         public void SetTrigger(string name) => Triggers.Add(name);
-        public void ResetTrigger(string name) => Triggers.Remove(name);
-        public void SetBool(string name, bool value) => parameters[name] = value;
-        public bool GetBool(string name) => parameters.TryGetValue(name, out var v) && (bool)v;
-        public void SetInteger(string name, int value) => parameters[name] = value;
-        public int GetInteger(string name) => parameters.TryGetValue(name, out var v) ? (int)v : 0;
-        public void SetFloat(string name, float value) => parameters[name] = value;
-        public float GetFloat(string name) => parameters.TryGetValue(name, out var v) ? (float)v : 0f;
     }
-
-    public enum GridLayoutCellLayout { Rectangle, Hexagon }
 
     /// <summary>Hexagonal point-top layout: rows are 3/4 of a cell apart and odd rows are shifted half a cell right.</summary>
     public class GridLayout : Behaviour
     {
         public Vector3 cellSize { get; set; } = new Vector3(0.8660254f, 1f, 1f);
-        public GridLayoutCellLayout cellLayout { get; set; } = GridLayoutCellLayout.Hexagon;
 
         public Vector3 CellToWorld(Vector3Int cell)
         {
@@ -87,8 +64,6 @@ namespace UnityEngine
             float y = cell.y * cellSize.y * 0.75f;
             return transform.position + new Vector3(x, y, cell.z * cellSize.z);
         }
-
-        public Vector3 GetCellCenterWorld(Vector3Int cell) => CellToWorld(cell);
 
         public Vector3Int WorldToCell(Vector3 world)
         {

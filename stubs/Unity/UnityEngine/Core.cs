@@ -1,9 +1,8 @@
-// Stand-in for the engine's static services: Time (fixed step), Random (seedable), Debug (to the console), Application,
+// Stand-in for the engine's static services: Time (fixed step), Random, Debug (to the console), Application,
 // PlayerPrefs (kept in a file), Screen and Resolution, Input (state the host or a test sets), JsonUtility, Resources, TextAsset, GUI.
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Text.Json;
 
 namespace UnityEngine
@@ -13,40 +12,28 @@ namespace UnityEngine
         /// <summary>The fixed duration of every frame, in seconds.</summary>
         public static float captureDeltaTime { get; set; } = 1f / 30f;
         public static float deltaTime => captureDeltaTime * timeScale;
-        public static float unscaledDeltaTime => captureDeltaTime;
         public static float timeScale { get; set; } = 1f;
         public static float time { get; private set; }
-        public static float unscaledTime { get; private set; }
-        public static float realtimeSinceStartup => unscaledTime;
-        public static int frameCount => Engine.Frame;
-        internal static void Advance() { time += deltaTime; unscaledTime += captureDeltaTime; }
-        internal static void Reset() { time = unscaledTime = 0; timeScale = 1; captureDeltaTime = 1f / 30f; }
+        internal static void Advance() { time += deltaTime; }
+        internal static void Reset() { time = 0; timeScale = 1; captureDeltaTime = 1f / 30f; }
     }
 
     public static class Random
     {
         static System.Random generator = new System.Random();
-        public static void InitState(int seed) => generator = new System.Random(seed);
         public static int Range(int minInclusive, int maxExclusive) =>
             maxExclusive <= minInclusive ? minInclusive : generator.Next(minInclusive, maxExclusive);
-        public static float Range(float minInclusive, float maxInclusive) => minInclusive + (float)generator.NextDouble() * (maxInclusive - minInclusive);
         public static float value => (float)generator.NextDouble();
     }
 
-    public enum LogType { Error, Assert, Warning, Log, Exception }
+    public enum LogType { Error, Warning, Log, Exception }
 
     public static class Debug
     {
         public static void Log(object message) => Write(LogType.Log, message);
-        public static void Log(object message, Object context) => Write(LogType.Log, message);
-        public static void LogFormat(string format, params object[] args) => Write(LogType.Log, string.Format(format, args));
         public static void LogWarning(object message) => Write(LogType.Warning, message);
-        public static void LogWarning(object message, Object context) => Write(LogType.Warning, message);
         public static void LogError(object message) => Write(LogType.Error, message);
-        public static void LogError(object message, Object context) => Write(LogType.Error, message);
         public static void LogException(Exception exception) => Write(LogType.Exception, exception);
-        public static void LogException(Exception exception, Object context) => Write(LogType.Exception, exception);
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0) { }
 
         static void Write(LogType type, object message)
         {
@@ -59,10 +46,8 @@ namespace UnityEngine
     public static class Application
     {
         internal static bool quitting;
-        public static bool isPlaying => true;
         public static string persistentDataPath { get; set; } =
             Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "HexGame");
-        public static string dataPath => AppContext.BaseDirectory;
         public static event Action<string, string, LogType> logMessageReceived;
         internal static void Raise(string text, LogType type) => logMessageReceived?.Invoke(text, "", type);
         /// <summary>Ends the frame loop at the end of this frame.</summary>
@@ -92,14 +77,8 @@ namespace UnityEngine
 
         public static string GetString(string key, string defaultValue = "") => Values.TryGetValue(key, out var v) ? v : defaultValue;
         public static int GetInt(string key, int defaultValue = 0) => Values.TryGetValue(key, out var v) ? int.Parse(v) : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0) =>
-            Values.TryGetValue(key, out var v) ? float.Parse(v, System.Globalization.CultureInfo.InvariantCulture) : defaultValue;
         public static void SetString(string key, string value) => Values[key] = value ?? "";
         public static void SetInt(string key, int value) => Values[key] = value.ToString();
-        public static void SetFloat(string key, float value) => Values[key] = value.ToString(System.Globalization.CultureInfo.InvariantCulture);
-        public static bool HasKey(string key) => Values.ContainsKey(key);
-        public static void DeleteKey(string key) => Values.Remove(key);
-        public static void DeleteAll() => Values.Clear();
         internal static void Reload() => values = null;
         public static void Save()
         {
@@ -117,8 +96,6 @@ namespace UnityEngine
         public override string ToString() => width + " x " + height + " @ " + refreshRate + "Hz";
     }
 
-    public enum FullScreenMode { ExclusiveFullScreen, FullScreenWindow, MaximizedWindow, Windowed }
-
     public static class Screen
     {
         public static Resolution[] resolutions { get; set; } =
@@ -131,7 +108,6 @@ namespace UnityEngine
         public static int width { get; private set; } = 1920;
         public static int height { get; private set; } = 1080;
         public static bool fullScreen { get; set; } = true;
-        public static FullScreenMode fullScreenMode => fullScreen ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed;
         public static void SetResolution(int width, int height, bool fullscreen)
         {
             if (width > 0 && height > 0) { Screen.width = width; Screen.height = height; }
@@ -139,19 +115,15 @@ namespace UnityEngine
         }
     }
 
-    public enum KeyCode { None = 0, Return = 13, Escape = 27, Space = 32, A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z }
-
     public static class Input
     {
-        static readonly HashSet<int> buttonsDown = new HashSet<int>(), buttonsHeld = new HashSet<int>();
+        static readonly HashSet<int> buttonsDown = new HashSet<int>();
         static readonly HashSet<string> keysDown = new HashSet<string>();
         static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 
         public static Vector3 mousePosition { get; set; } = new Vector3(Screen.width / 2f, Screen.height / 2f, 0);
         public static bool GetMouseButtonDown(int button) => buttonsDown.Contains(button);
-        public static bool GetMouseButton(int button) => buttonsHeld.Contains(button) || buttonsDown.Contains(button);
         public static bool GetKeyDown(string name) => keysDown.Contains(name.ToLowerInvariant());
-        public static bool GetKeyDown(KeyCode key) => keysDown.Contains(key.ToString().ToLowerInvariant());
         public static float GetAxis(string axisName) => axes.TryGetValue(axisName, out var v) ? v : 0f;
         public static float GetAxisRaw(string axisName) => Math.Sign(GetAxis(axisName));
 
@@ -168,15 +140,12 @@ namespace UnityEngine
     {
         static readonly JsonSerializerOptions options = new JsonSerializerOptions { IncludeFields = true };
         public static T FromJson<T>(string json) => JsonSerializer.Deserialize<T>(json, options);
-        public static string ToJson(object obj, bool prettyPrint = false) =>
-            JsonSerializer.Serialize(obj, obj.GetType(), new JsonSerializerOptions(options) { WriteIndented = prettyPrint });
     }
 
     public class TextAsset : Object
     {
         public TextAsset(string text) { this.text = text; }
         public string text { get; }
-        public byte[] bytes => System.Text.Encoding.UTF8.GetBytes(text);
     }
 
     public static class Resources
@@ -231,8 +200,6 @@ namespace UnityEngine
                 }
             return null;
         }
-        public static T[] LoadAll<T>(string path) where T : Object =>
-            assets.Where(a => a.Key.StartsWith(path)).Select(a => a.Value).OfType<T>().ToArray();
     }
 
     public class GUIStyle
@@ -250,6 +217,5 @@ namespace UnityEngine
         public static GUISkin skin { get; } = new GUISkin();
         public static Color contentColor { get; set; } = Color.white;
         public static void Label(Rect position, string text) { }
-        public static void Label(Rect position, string text, GUIStyle style) { }
     }
 }

@@ -141,21 +141,6 @@ namespace UnityEngine
             if (c is Behaviour be && be.enabled && !c.destroyed) Send(c, "OnEnable");
         }
 
-        internal static void ActivationChanged(GameObject go, bool wasActive)
-        {
-            if (go.isAsset || wasActive == go.activeInHierarchy) return;
-            foreach (var t in go.transform.SelfAndDescendants())
-                foreach (var b in t.gameObject.components.OfType<Behaviour>().ToList())
-                {
-                    if (go.activeInHierarchy) { if (!b.awoken) Awaken(b); else if (b.enabled) Send(b, "OnEnable"); }
-                    else if (b.awoken && b.enabled)
-                    {
-                        Send(b, "OnDisable");
-                        if (b is MonoBehaviour mb) mb.StopAllCoroutines();
-                    }
-                }
-        }
-
         internal static Object Clone(Object original, Transform parent, Vector3? position = null, Quaternion? rotation = null)
         {
             if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
@@ -307,7 +292,6 @@ namespace UnityEngine
         internal static IEnumerator Invoker(MonoBehaviour owner, string method, float time, float repeat)
         {
             var m = FindMessage(owner.GetType(), method);
-            owner.coroutines[owner.coroutines.Count - 1].invoke = method;
             if (time > 0) yield return new WaitForSeconds(time);
             do
             {
@@ -340,13 +324,11 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
-        internal readonly IEnumerator root;
         internal bool stopped, done;
         internal object waitFor;
         internal float waitStart;
         internal int waitFrame;
-        internal string invoke;
-        internal Coroutine(IEnumerator routine) { root = routine; stack.Push(routine); }
+        internal Coroutine(IEnumerator routine) { stack.Push(routine); }
 
         internal bool Ready()
         {
@@ -368,29 +350,10 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
-
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current => null;
-        public bool MoveNext() => keepWaiting;
-        public void Reset() { }
-    }
-
-    public class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => !predicate();
-    }
-
     public class AsyncOperation : YieldInstruction
     {
         bool done;
         public bool isDone => done;
-        public float progress => done ? 1f : 0f;
-        public bool allowSceneActivation { get; set; } = true;
         public event Action<AsyncOperation> completed;
         /// <summary>Marks the operation done and raises completed (the engine's side of the operation).</summary>
         public void Complete()

@@ -1,4 +1,4 @@
-// Stand-in for the engine's value types: Vector2/3, Vector2Int/3Int, Quaternion (Euler angles only), Color, ColorUtility,
+// Stand-in for the engine's value types: Vector2/3, Vector3Int, Quaternion (Euler angles only), Color, ColorUtility,
 // Mathf, Rect and AnimationCurve.
 using System;
 using System.Globalization;
@@ -11,16 +11,9 @@ namespace UnityEngine
     {
         public float x, y;
         public Vector2(float x, float y) { this.x = x; this.y = y; }
-        public static Vector2 zero => new Vector2(0, 0);
-        public static Vector2 one => new Vector2(1, 1);
         public float magnitude => MathF.Sqrt(x * x + y * y);
         public static float Distance(Vector2 a, Vector2 b) => (a - b).magnitude;
-        public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
         public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
-        public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
-        public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
-        public static bool operator ==(Vector2 a, Vector2 b) => a.Equals(b);
-        public static bool operator !=(Vector2 a, Vector2 b) => !a.Equals(b);
         public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0);
         public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
         public bool Equals(Vector2 o) => x == o.x && y == o.y;
@@ -40,9 +33,7 @@ namespace UnityEngine
         public static Vector3 down => new Vector3(0, -1, 0);
         public static Vector3 left => new Vector3(-1, 0, 0);
         public static Vector3 right => new Vector3(1, 0, 0);
-        public static Vector3 forward => new Vector3(0, 0, 1);
         public float magnitude => MathF.Sqrt(x * x + y * y + z * z);
-        public Vector3 normalized => magnitude > 1e-5f ? this / magnitude : zero;
         public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
         public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
         public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDistanceDelta)
@@ -53,9 +44,7 @@ namespace UnityEngine
         }
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
         public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
-        public static Vector3 operator -(Vector3 a) => new Vector3(-a.x, -a.y, -a.z);
         public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
-        public static Vector3 operator *(float d, Vector3 a) => a * d;
         public static Vector3 operator /(Vector3 a, float d) => new Vector3(a.x / d, a.y / d, a.z / d);
         public static bool operator ==(Vector3 a, Vector3 b) => (a - b).magnitude < 1e-5f;
         public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
@@ -63,19 +52,6 @@ namespace UnityEngine
         public override bool Equals(object o) => o is Vector3 v && Equals(v);
         public override int GetHashCode() => HashCode.Combine(x, y, z);
         public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F2}, {1:F2}, {2:F2})", x, y, z);
-    }
-
-    [Serializable]
-    public struct Vector2Int : IEquatable<Vector2Int>
-    {
-        public int x, y;
-        public Vector2Int(int x, int y) { this.x = x; this.y = y; }
-        public static bool operator ==(Vector2Int a, Vector2Int b) => a.Equals(b);
-        public static bool operator !=(Vector2Int a, Vector2Int b) => !a.Equals(b);
-        public bool Equals(Vector2Int o) => x == o.x && y == o.y;
-        public override bool Equals(object o) => o is Vector2Int v && Equals(v);
-        public override int GetHashCode() => HashCode.Combine(x, y);
-        public override string ToString() => $"({x}, {y})";
     }
 
     [Serializable]
@@ -89,12 +65,9 @@ namespace UnityEngine
         public static Vector3Int down => new Vector3Int(0, -1, 0);
         public static Vector3Int left => new Vector3Int(-1, 0, 0);
         public static Vector3Int right => new Vector3Int(1, 0, 0);
-        public static Vector3Int forward => new Vector3Int(0, 0, 1);
         public static Vector3Int back => new Vector3Int(0, 0, -1);
         public static float Distance(Vector3Int a, Vector3Int b) => Vector3.Distance(a, b);
         public static Vector3Int operator +(Vector3Int a, Vector3Int b) => new Vector3Int(a.x + b.x, a.y + b.y, a.z + b.z);
-        public static Vector3Int operator -(Vector3Int a, Vector3Int b) => new Vector3Int(a.x - b.x, a.y - b.y, a.z - b.z);
-        public static Vector3Int operator *(Vector3Int a, int d) => new Vector3Int(a.x * d, a.y * d, a.z * d);
         public static bool operator ==(Vector3Int a, Vector3Int b) => a.Equals(b);
         public static bool operator !=(Vector3Int a, Vector3Int b) => !a.Equals(b);
         public static implicit operator Vector3(Vector3Int v) => new Vector3(v.x, v.y, v.z);
@@ -110,7 +83,6 @@ namespace UnityEngine
         public Vector3 eulerAngles;
         public static Quaternion identity => new Quaternion();
         public static Quaternion Euler(float x, float y, float z) => new Quaternion { eulerAngles = new Vector3(x, y, z) };
-        public static Quaternion Euler(Vector3 euler) => new Quaternion { eulerAngles = euler };
     }
 
     [Serializable]
@@ -120,12 +92,6 @@ namespace UnityEngine
         public Color(float r, float g, float b, float a = 1f) { this.r = r; this.g = g; this.b = b; this.a = a; }
         public static Color white => new Color(1, 1, 1);
         public static Color black => new Color(0, 0, 0);
-        public static Color red => new Color(1, 0, 0);
-        public static Color green => new Color(0, 1, 0);
-        public static Color blue => new Color(0, 0, 1);
-        public static Color yellow => new Color(1, 0.92156863f, 0.015686275f);
-        public static Color gray => new Color(0.5f, 0.5f, 0.5f);
-        public static Color clear => new Color(0, 0, 0, 0);
         public static Color Lerp(Color x, Color y, float t)
         {
             t = Mathf.Clamp01(t);
@@ -146,9 +112,6 @@ namespace UnityEngine
                 default: return new Color(v, p, q);
             }
         }
-        public static Color operator *(Color c, float d) => new Color(c.r * d, c.g * d, c.b * d, c.a * d);
-        public static bool operator ==(Color x, Color y) => x.Equals(y);
-        public static bool operator !=(Color x, Color y) => !x.Equals(y);
         public bool Equals(Color o) => r == o.r && g == o.g && b == o.b && a == o.a;
         public override bool Equals(object o) => o is Color c && Equals(c);
         public override int GetHashCode() => HashCode.Combine(r, g, b, a);
@@ -159,48 +122,16 @@ namespace UnityEngine
     {
         static string Hex(float f) => ((int)MathF.Round(Mathf.Clamp01(f) * 255)).ToString("X2");
         public static string ToHtmlStringRGB(Color c) => Hex(c.r) + Hex(c.g) + Hex(c.b);
-        public static string ToHtmlStringRGBA(Color c) => ToHtmlStringRGB(c) + Hex(c.a);
-        public static bool TryParseHtmlString(string html, out Color color)
-        {
-            color = default;
-            var s = html.TrimStart('#');
-            if ((s.Length != 6 && s.Length != 8) || !int.TryParse(s, NumberStyles.HexNumber, null, out _)) return false;
-            float P(int i) => Convert.ToInt32(s.Substring(i, 2), 16) / 255f;
-            color = new Color(P(0), P(2), P(4), s.Length == 8 ? P(6) : 1f);
-            return true;
-        }
     }
 
     public static class Mathf
     {
-        public const float PI = MathF.PI;
-        public const float Infinity = float.PositiveInfinity;
-        public static float Abs(float f) => MathF.Abs(f);
-        public static int Abs(int i) => Math.Abs(i);
-        public static float Min(float a, float b) => MathF.Min(a, b);
-        public static int Min(int a, int b) => Math.Min(a, b);
         public static float Max(float a, float b) => MathF.Max(a, b);
-        public static int Max(int a, int b) => Math.Max(a, b);
-        public static float Min(params float[] v) => v.Min();
-        public static float Max(params float[] v) => v.Max();
-        public static float Sqrt(float f) => MathF.Sqrt(f);
-        public static float Pow(float f, float p) => MathF.Pow(f, p);
-        public static float Sin(float f) => MathF.Sin(f);
-        public static float Cos(float f) => MathF.Cos(f);
-        public static float Atan2(float y, float x) => MathF.Atan2(y, x);
-        public static float Floor(float f) => MathF.Floor(f);
-        public static float Ceil(float f) => MathF.Ceiling(f);
-        public static float Round(float f) => MathF.Round(f);
-        public static int FloorToInt(float f) => (int)MathF.Floor(f);
-        public static int CeilToInt(float f) => (int)MathF.Ceiling(f);
         public static int RoundToInt(float f) => (int)MathF.Round(f);
-        public static float Sign(float f) => f >= 0 ? 1f : -1f;
         public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
-        public static int Clamp(int v, int min, int max) => v < min ? min : v > max ? max : v;
         public static float Clamp01(float v) => Clamp(v, 0, 1);
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
         public static float InverseLerp(float a, float b, float v) => a == b ? 0 : Clamp01((v - a) / (b - a));
-        public static bool Approximately(float a, float b) => MathF.Abs(a - b) < 1e-6f * MathF.Max(1f, MathF.Max(MathF.Abs(a), MathF.Abs(b)));
         public static float MoveTowards(float current, float target, float maxDelta) =>
             MathF.Abs(target - current) <= maxDelta ? target : current + MathF.Sign(target - current) * maxDelta;
     }
@@ -210,7 +141,6 @@ namespace UnityEngine
     {
         public float x, y, width, height;
         public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
-        public bool Contains(Vector2 p) => p.x >= x && p.x < x + width && p.y >= y && p.y < y + height;
     }
 
     public struct Keyframe

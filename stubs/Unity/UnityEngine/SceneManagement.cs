@@ -1,20 +1,16 @@
 // Stand-in for UnityEngine.SceneManagement: scenes registered by the host by name and build index, loaded at the end of a frame.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single, Additive }
+    public enum LoadSceneMode { Single }
 
     public struct Scene
     {
         public string name { get; }
         public int buildIndex { get; }
         internal Scene(string name, int buildIndex) { this.name = name; this.buildIndex = buildIndex; }
-        public bool IsValid() => name != null;
-        public bool isLoaded => IsValid() && SceneManager.GetActiveScene().name == name;
-        public GameObject[] GetRootGameObjects() { var self = this; return Engine.Objects.Where(g => g.transform.parent == null && g.owner.name == self.name).ToArray(); }
     }
 
     public static class SceneManager
@@ -33,8 +29,6 @@ namespace UnityEngine.SceneManagement
         public static Scene GetActiveScene() => active;
         public static void LoadScene(int sceneBuildIndex) => Queue(sceneBuildIndex);
         public static void LoadScene(string sceneName) => Queue(IndexOf(sceneName));
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) => Queue(sceneBuildIndex);
-        public static AsyncOperation LoadSceneAsync(string sceneName) => Queue(IndexOf(sceneName));
 
         static int IndexOf(string name)
         {

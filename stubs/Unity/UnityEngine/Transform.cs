@@ -1,11 +1,10 @@
 // Stand-in for the engine's Transform: position, rotation and scale in a parent/child hierarchy (no rotation of children).
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine
 {
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal readonly List<Transform> children = new List<Transform>();
         Transform parentTransform;
@@ -26,17 +25,10 @@ namespace UnityEngine
             set => position = parentTransform == null ? value : parentTransform.worldPosition + value;
         }
         public Quaternion rotation { get; set; } = Quaternion.identity;
-        public Quaternion localRotation { get => rotation; set => rotation = value; }
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
         public Vector3 localScale { get; set; } = Vector3.one;
-        public Vector3 up => Vector3.up;
-        public Vector3 right => Vector3.right;
-        public Vector3 forward => new Vector3(0, 0, 1);
 
         public Transform parent { get => parentTransform; set => SetParent(value); }
         public Transform root => parentTransform == null ? this : parentTransform.root;
-        public int childCount => children.Count;
-        public Transform GetChild(int index) => children[index];
         public void SetParent(Transform newParent) => SetParent(newParent, true);
         public void SetParent(Transform newParent, bool worldPositionStays)
         {
@@ -47,8 +39,6 @@ namespace UnityEngine
             if (newParent != null) gameObject.owner = newParent.gameObject.owner;
             if (!worldPositionStays) localPosition = local;
         }
-        public void Translate(Vector3 translation) => position += translation;
-        public void Translate(float x, float y, float z) => position += new Vector3(x, y, z);
         public Transform Find(string path)
         {
             Transform current = this;
@@ -59,13 +49,7 @@ namespace UnityEngine
             }
             return current;
         }
-        public bool IsChildOf(Transform other) => SelfAndAncestors().Contains(other);
-        public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
 
-        internal IEnumerable<Transform> SelfAndAncestors()
-        {
-            for (var t = this; t != null; t = t.parentTransform) yield return t;
-        }
         internal IEnumerable<Transform> SelfAndDescendants()
         {
             yield return this;
