@@ -129,7 +129,7 @@ namespace UnityEngine.UIElements
     {
         public TextField() : this(null) { }
         public TextField(string label) : base(label, null) { SetValueWithoutNotify(""); }
-        public string text { get => value; set => this.value = value; }
+        public string text { get => value; }
     }
 
     public class IntegerField : BaseField<int>

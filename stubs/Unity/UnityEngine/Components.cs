@@ -38,7 +38,7 @@ namespace UnityEngine
     public class Renderer : Component
     {
         public int sortingOrder { get; set; }
-        public Material material { get; set; } = new Material();
+        public Material material { get; } = new Material();
     }
 
     public class SpriteRenderer : Renderer
@@ -56,7 +56,7 @@ namespace UnityEngine
     /// <summary>Hexagonal point-top layout: rows are 3/4 of a cell apart and odd rows are shifted half a cell right.</summary>
     public class GridLayout : Behaviour
     {
-        public Vector3 cellSize { get; set; } = new Vector3(0.8660254f, 1f, 1f);
+        public Vector3 cellSize { get; } = new Vector3(0.8660254f, 1f, 1f);
 
         public Vector3 CellToWorld(Vector3Int cell)
         {

@@ -101,7 +101,7 @@ namespace UnityEngine
         internal GameObject go;
         public GameObject gameObject => go;
         public Transform transform => go?.transform;
-        public new string name { get => go.name; set => go.name = value; }
+        public new string name { get => go.name; }
         public T GetComponent<T>() => go.GetComponent<T>();
         public Component GetComponentInChildren(Type type) => go.GetComponentInChildren(type);
         public Component[] GetComponentsInChildren(Type type) => go.GetComponentsInChildren(type);

@@ -27,7 +27,7 @@ namespace UnityEngine
         public Quaternion rotation { get; set; } = Quaternion.identity;
         public Vector3 localScale { get; set; } = Vector3.one;
 
-        public Transform parent { get => parentTransform; set => SetParent(value); }
+        public Transform parent { get => parentTransform; }
         public Transform root => parentTransform == null ? this : parentTransform.root;
         public void SetParent(Transform newParent) => SetParent(newParent, true);
         public void SetParent(Transform newParent, bool worldPositionStays)
