@@ -6,7 +6,7 @@ using UnityEngine.UIElements;
 
 /// <summary>
 /// Localizes the texts of a document: each registered element whose text is a key marked with a leading '#' shows
-/// that key's entry of the UI Texts table. On start every such text element of the document on the same object is
+/// that key's entry of the UI Texts table. On start every text element of the document on the same object is
 /// registered, and the texts are localized again whenever the selected locale changes.
 /// </summary>
 public class UIDocumentLocalization : MonoBehaviour
@@ -15,7 +15,7 @@ public class UIDocumentLocalization : MonoBehaviour
 
     private void Start()
     {
-        GetComponent<UIDocument>().rootVisualElement.Query<TextElement>().Where(e => e.text.StartsWith("#")).ForEach(RegisterElement);
+        GetComponent<UIDocument>().rootVisualElement.Query<TextElement>().ForEach(RegisterElement);
         Localize();
         LocalizationSettings.Instance.OnSelectedLocaleChanged += OnLocaleChanged;
     }
