@@ -51,7 +51,7 @@ public class MapaFeudal : MapaEscenario
 
     /// <summary>
     /// Mountains and lakes (0, 0, 0), forests (2, 1, 0), villages (1, 2, 0), hills beside the
-    /// mountains (2, 1, 0) and a castle (2, 3, 0) on one of them for each player, fields and
+    /// mountains (2, 1, 0) and a castle (2, 3, 0) on one of them in the largest piece of land for each player, fields and
     /// heath (1, 1, 0). Then the land is kept in one piece and the camera set from the highest cell.
     /// </summary>
     public override void Dibuja(int numJugadores)
@@ -74,6 +74,9 @@ public class MapaFeudal : MapaEscenario
             else if (t.Biome.Name.Equals("BOSQUES")) pon(c, new Vector3Int(1, 1, 0), hexWoodlands00, hexScrublands00);
             else pon(c, new Vector3Int(1, 1, 0), hexPlains00, hexPlains01);
         }
+        List<List<Vector3Int>> islas = buscaIslas();
+        islas.Sort((a, b) => b.Count - a.Count);
+        colinas.RemoveAll(c => !islas[0].Contains(c));
         for (int i = 0; i < numJugadores && colinas.Count > 0; i++)
         {
             int r = mapa.RandomObject.Next(0, colinas.Count);

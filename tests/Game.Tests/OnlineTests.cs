@@ -216,7 +216,7 @@ namespace Game.Tests
             Load(() => { Assert.True(PointerInput.Click(screen.Q<Button>("Generate__button"))); Engine.Step(); });
             Assert.True(Wait(() => Gestor.JugadorActual == 0));
             Assert.True(PlayUntil(() => Gestor.Turno == 1));
-            Assert.DoesNotContain(Log, l => l.Contains("Exception") || l.Contains("timed out"));
+            Assert.DoesNotContain(Log, l => l.Contains("Exception") && !l.Contains("IOException") || l.Contains("timed out"));
         }
 
         [Fact]

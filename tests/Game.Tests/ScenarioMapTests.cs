@@ -68,7 +68,7 @@ namespace Game.Tests
         [Fact]
         public void FeudalCastlesStandOnHillsBesideTheMountainsOnePerPlayer()
         {
-            var mapa = Genera(typeof(MapaFeudal));
+            var mapa = Genera(typeof(MapaFeudal), 128);
             var castillos = mapa.GetMapInfoHexesForSave().Where(c => c.Value.y == 3).ToList();
 
             Assert.Equal(2, castillos.Count);
