@@ -213,7 +213,12 @@ namespace Game.Tests
         {
             Assert.False(MenuTests.MainMenu().Q("ContinueButton").enabledSelf);
             Play(Scenario.Tuareg, 2);
+            // An autosave still being written would become the current game after the save.
+            int turns = 0, autoSaves = 0;
+            Gestor.PasaTurno += () => turns++;
+            Gestor.AutoSave += ok => autoSaves++;
             PlayUntil(() => Gestor.Turno == 1 && Gestor.JugadorActual == Gestor.miJugador);
+            Wait(() => autoSaves == turns);
             Save("partida");
 
             MenuTests.MainMenu("ContinueButton");

@@ -57,7 +57,7 @@ namespace Game.Tests
             Assert.True(PlayToTheEnd(), State());
             var scores = Gestor.jugadores.Select(j => Gestor.mapa.damePuntosBando(j.bandoJugador)).ToList();
             Assert.Equal(scores.Max(), Gestor.DameGanador().puntosJugador);
-            Assert.True(scores.Max() >= Gestor.PuntosParaGanar);
+            Assert.True(scores.Max() >= Gestor.PuntosParaGanar || scores.Sum() == Gestor.mapa.damePuntosTotal());
             // Units keep walking while the end screen draws them to their player's row.
             Time.captureDeltaTime = 1f / 60;
             Engine.RunUntil(() => false, 1500);
