@@ -51,8 +51,9 @@ public class MapaFeudal : MapaEscenario
 
     /// <summary>
     /// Mountains and lakes (0, 0, 0), forests (2, 1, 0), villages (1, 2, 0), hills beside the
-    /// mountains (2, 1, 0) and a castle (2, 3, 0) on one of them in the largest piece of land for each player, fields and
-    /// heath (1, 1, 0). Then the land is kept in one piece and the camera set from the highest cell.
+    /// mountains (2, 1, 0) and a castle (2, 3, 0) for each player on one of them in the largest
+    /// piece of land, fields and heath (1, 1, 0). Then the land is kept in one piece and the camera
+    /// set from the highest cell.
     /// </summary>
     public override void Dibuja(int numJugadores)
     {
