@@ -65,6 +65,7 @@ public static class SaveGamesManager
             Vector3IntSerializationSurrogate vector3SS = new Vector3IntSerializationSurrogate();
             surrogateSelector.AddSurrogate(typeof(Vector3Int), new StreamingContext(StreamingContextStates.All), vector3SS);
             bf.SurrogateSelector = surrogateSelector;
+            bf.Binder = new SavedGameBinder();
 
             await Task.Run(() =>
             {
@@ -73,12 +74,12 @@ public static class SaveGamesManager
                 {
                     try
                     {
-                        FileStream data = File.Open(file, FileMode.Open);
+                        using (FileStream data = File.Open(file, FileMode.Open))
+                        {
+                            SavedGame save = (SavedGame)bf.Deserialize(data);
 
-                        SavedGame save = (SavedGame)bf.Deserialize(data);
-
-                        data.Close();
-                        savedGames.Add(save.SaveTime, save);
+                            savedGames.Add(save.SaveTime, save);
+                        }
                     }
                     catch (Exception e)
                     {
@@ -154,8 +155,7 @@ public static class SaveGamesManager
     {
         Debug.Log("SaveLoad::Delete");
         Debug.Log("Deleting index: " + index);
-        savedGames.RemoveAt(index);
-        return true;
+        return Delete(savedGames.Values[index]);
     }
 
     public static bool Delete(SavedGame save)
@@ -211,6 +211,24 @@ public class Vector3IntSerializationSurrogate : ISerializationSurrogate
         v3.z = (int)info.GetValue("z", typeof(int));
         obj = v3;
         return obj;
+    }
+}
+
+// Reads back only the types a saved game holds; any other type in a file of the save folder is refused.
+class SavedGameBinder : SerializationBinder
+{
+    static readonly HashSet<Type> savedGameTypes = new HashSet<Type> { typeof(SavedGame), typeof(Jugador),
+        typeof(SerializableMapSettings), typeof(SerializableBiome), typeof(Vector3Int), typeof(List<Vector3Int>),
+        typeof(Dictionary<Vector3Int, Vector3Int>), typeof(KeyValuePair<Vector3Int, Vector3Int>),
+        EqualityComparer<Vector3Int>.Default.GetType(), typeof(List<SerializableBiome>),
+        typeof((string, int, int, int)), typeof(List<(string type, int distribution, int quantity, int order)>) };
+
+    public override Type BindToType(string assemblyName, string typeName)
+    {
+        Type type = Type.GetType(typeName + ", " + assemblyName);
+        if (!savedGameTypes.Contains(type))
+            throw new SerializationException("Type " + typeName + " is not part of a saved game");
+        return type;
     }
 }
 

@@ -1,6 +1,8 @@
+using System.Collections;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using System.Runtime.Serialization.Formatters.Binary;
 using SimpleFileBrowser;
 using UIControls;
 using UnityEngine;
@@ -155,6 +157,10 @@ namespace Game.Tests
             var generate = screen.Q<Button>("Generate__button");
             Assert.False(PointerInput.Click(generate));
             Assert.True(screen.Q("OptionsPanelColumnOne").style.visibility == Visibility.Hidden);
+            var image = new VisualElement();
+            screen.Q("TuaregPanel").Add(image);
+            Assert.True(PointerInput.Click(image));
+            Assert.Equal("Tuareg", screen.Q<Label>("Scenario__label").text);
 
             Assert.True(PointerInput.Click(screen.Q("MayaPanel")));
             Assert.Equal("Maya", screen.Q<Label>("Scenario__label").text);
@@ -181,6 +187,8 @@ namespace Game.Tests
             Save("older");
             Save("newer");
             File.WriteAllText(Path.Combine(SettingsManager.Instance.SavePath, "junk"), "not a save");
+            using (var other = File.Create(Path.Combine(SettingsManager.Instance.SavePath, "other")))
+                new BinaryFormatter().Serialize(other, new Hashtable { ["turno"] = 1 });
 
             var root = MenuTests.MainMenu();
             var screen = root.Q("LoadGameScreen");
@@ -190,6 +198,7 @@ namespace Game.Tests
             Assert.Equal(new[] { "newer", "older" }, names.Take(2));
             Assert.Equal("Tuareg", Rows(screen)[0].Q<Label>("Scenario").text);
             Assert.DoesNotContain("junk", names);
+            Assert.DoesNotContain(Log, l => l.Contains("InvalidCastException")); // no object but a save's is built
             Assert.False(PointerInput.Click(screen.Q<Button>("Load__button")));
 
             Assert.True(PointerInput.DoubleClick(Rows(screen)[0]));
