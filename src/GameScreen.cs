@@ -68,6 +68,7 @@ public class GameScreen : MonoBehaviour
     const string k_hexCostLabel = "HexCostLabel";
     const string k_hexValueLabel = "HexValueLabel";
     ScrollView _scenarioHexesScrollView;
+    readonly List<AsyncOperationHandle<Sprite>> _spriteHandles = new List<AsyncOperationHandle<Sprite>>();
     public int MainPanelHeight
     {
         get
@@ -96,6 +97,13 @@ public class GameScreen : MonoBehaviour
     {
         await SetVisualElements();
         RegisterButtonCallback();
+    }
+
+    private void OnDestroy()
+    {
+        // The hex card sprites are held until the screen goes.
+        foreach (var spriteHandle in _spriteHandles)
+            Addressables.Release(spriteHandle);
     }
 
     /// <summary>
@@ -227,6 +235,8 @@ public class GameScreen : MonoBehaviour
             var hexItemsDataWrapper = JsonUtility.FromJson<HexItemsDataWrapper>(jsonFile.text);
             //need unique items for each scrollview that need to be displayed
             _scenarioHexesScrollView.contentContainer.style.display = DisplayStyle.None;
+            // Enabled again, the screen loads the cards anew in place of the ones it holds.
+            _scenarioHexesScrollView.Clear();
 
             foreach (var hexItemData in hexItemsDataWrapper.hexItemsData)
             {
@@ -236,6 +246,7 @@ public class GameScreen : MonoBehaviour
 
                 var spritePath = "Assets/HexTerrain/" + hexItemData.spritePath;
                 var spriteHandle = Addressables.LoadAssetAsync<Sprite>(spritePath);
+                _spriteHandles.Add(spriteHandle);
                 // Sprites load one after another, and each await resumes before the next card is
                 // created.
                 await spriteHandle.Task;

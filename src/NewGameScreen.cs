@@ -61,6 +61,11 @@ public class NewGameScreen : MenuScreen
         LocalizationSettings.Instance.OnSelectedLocaleChanged += OnLocaleChanged;
     }
 
+    private void OnDestroy()
+    {
+        LocalizationSettings.Instance.OnSelectedLocaleChanged -= OnLocaleChanged;
+    }
+
     protected override void SetVisualElements()
     {
         base.SetVisualElements();
@@ -157,9 +162,9 @@ public class NewGameScreen : MenuScreen
 
     private void SelectScenario(ClickEvent evt)
     {
-        // The clicked element's first Label carries the scenario; its name minus the last six
+        // The clicked panel's first Label carries the scenario; its name minus the last six
         // characters must match a Scenario value, e.g. a label named "Maya_label" gives "Maya".
-        var actualScenario = (evt.target as VisualElement)?.Q<Label>();
+        var actualScenario = (evt.currentTarget as VisualElement)?.Q<Label>();
 
         if (actualScenario != null)
         {

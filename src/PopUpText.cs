@@ -152,6 +152,8 @@ public class PopUpText : MonoBehaviour
     }
     public void ClearAllMessages()
     {
+        // A timed message's routine would otherwise hide the next message early.
+        StopAllCoroutines();
         m_Queue.Clear();
         HideText();
         m_IsShowing = false;

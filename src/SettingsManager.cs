@@ -121,7 +121,9 @@ public class SettingsManager : MonoBehaviour
                     _instance = new GameObject("Managers").AddComponent<SettingsManager>();
                 else
                 {
-                    _instance = managers.gameObject.AddComponent<SettingsManager>();
+                    _instance = managers.GetComponent<SettingsManager>();
+                    if (_instance == null)
+                        _instance = managers.gameObject.AddComponent<SettingsManager>();
                 }
             }
             return _instance;

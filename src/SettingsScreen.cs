@@ -63,6 +63,11 @@ public class SettingsScreen : MenuScreen
         LocalizationSettings.Instance.OnSelectedLocaleChanged += OnLocaleChanged;
     }
 
+    private void OnDestroy()
+    {
+        LocalizationSettings.Instance.OnSelectedLocaleChanged -= OnLocaleChanged;
+    }
+
     protected override void SetVisualElements()
     {
         base.SetVisualElements();

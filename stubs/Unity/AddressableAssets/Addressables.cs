@@ -18,6 +18,9 @@ namespace UnityEngine.AddressableAssets
             }
             catch (Exception e) { return new AsyncOperationHandle<TObject>(Task.FromException<TObject>(e)); }
         }
+
+        /// <summary>A placeholder holds nothing to free.</summary>
+        public static void Release<TObject>(AsyncOperationHandle<TObject> handle) { }
     }
 }
 
