@@ -84,7 +84,7 @@ public class MultiplayerScreen : MenuScreen
     protected override void Awake()
     {
         base.Awake();
-        // Subscribed in Awake and never removed in this class.
+        // Subscribed in Awake and removed in OnDestroy.
         LocalizationSettings.Instance.OnSelectedLocaleChanged += OnLocaleChanged;
     }
     // Start is called before the first frame update
@@ -95,8 +95,7 @@ public class MultiplayerScreen : MenuScreen
         // Start runs.
         _playerNameField.value = LobbyManager.Instance.PlayerName;
         _playerNameField.RegisterValueChangedCallback(_playerNameField_ValueChanged);
-        // The handlers subscribed here are removed in OnDisable and are not added again when the
-        // screen is re-enabled.
+        // The handlers subscribed here are removed in OnDestroy.
         if (LobbyManager.Instance != null)
         {
             LobbyManager.Instance.OnLobbyListChanged += OnLobbyManager_OnLobbyListChanged;
@@ -112,8 +111,9 @@ public class MultiplayerScreen : MenuScreen
     {
     }
 
-    private void OnDisable()
+    private void OnDestroy()
     {
+        LocalizationSettings.Instance.OnSelectedLocaleChanged -= OnLocaleChanged;
         if (LobbyManager.Instance != null)
         {
             LobbyManager.Instance.OnLobbyListChanged -= OnLobbyManager_OnLobbyListChanged;
