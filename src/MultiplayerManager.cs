@@ -80,6 +80,12 @@ public class MultiplayerManager : NetworkBehaviour
     public override void OnDestroy()
     {
         SceneManager.sceneLoaded -= OnSceneManager_sceneLoaded;
+        if (NetworkManager.Singleton != null)
+        {
+            NetworkManager.Singleton.OnClientDisconnectCallback -= NetworkManager_OnClientDisconnectCallback;
+            NetworkManager.Singleton.OnClientConnectedCallback -= Singleton_OnClientConnectedCallback;
+            NetworkManager.Singleton.OnTransportFailure -= NetworkManager_OnTransportFailure;
+        }
         base.OnDestroy();
     }
 
