@@ -445,7 +445,7 @@ public class MultiplayerManager : NetworkBehaviour
 
             NetworkManager.Singleton.GetComponent<Unity.Netcode.Transports.UTP.UnityTransport>().SetRelayServerData(relayServerData);
 
-            NetworkManager.Singleton.NetworkConfig.ConnectionData = Encoding.ASCII.GetBytes(SettingsManager.Instance.PlayerName);
+            NetworkManager.Singleton.NetworkConfig.ConnectionData = Encoding.UTF8.GetBytes(SettingsManager.Instance.PlayerName);
             NetworkManager.Singleton.StartClient();
 
 
