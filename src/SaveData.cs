@@ -163,8 +163,9 @@ public static class SaveGamesManager
         savedGames.Remove(save.SaveTime);
         try
         {
-            if (File.Exists(SettingsManager.Instance.SavePath + "/" + save.saveGameName))
-                File.Delete(SettingsManager.Instance.SavePath + "/" + save.saveGameName);
+            // A save read from the folder names its own file; only that name is kept, inside the folder.
+            if (File.Exists(SettingsManager.Instance.SavePath + "/" + Path.GetFileName(save.saveGameName)))
+                File.Delete(SettingsManager.Instance.SavePath + "/" + Path.GetFileName(save.saveGameName));
             return true;
         }
         catch (Exception e)
