@@ -114,9 +114,9 @@ namespace Hexamap
 
             Debug.Log(" guarda " + attempts);
 
-            // Indexing [0] throws when sources or mouths is empty, so this needs at least one of
-            // each.
-            var sourceCoordsActual=sources[0];
+            // mouths has at least one cell, as costa had; with no source (every allocated cell
+            // touches the sea) no river is made and the loop below does not run.
+            var sourceCoordsActual=sources.FirstOrDefault();
             var mouthCoordsActual=mouths[0];
             var hash = AllocatedCoords.ToHashSet();
             // Coast cells passed to AStar as limits; hash is the walkable set and shrinks as

@@ -62,6 +62,17 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ABiomeWhoseCellsAllTouchTheSeaGetsNoRiver()
+        {
+            var map = Generate(typeof(MapRectangular), 1, new List<SettingsBiome>
+            {
+                new SettingsBiome("a", "HUMEDO", 6, new List<SettingsLandform> { new SettingsLandform(typeof(LandformRiverCoasts), 0, 1, 1) }),
+            });
+
+            Assert.All(map.Tiles.Where(t => t.Biome.Name == "HUMEDO"), t => Assert.IsType<LandformPlain>(t.Landform));
+        }
+
+        [Fact]
         public void LandformsTakeTheirShareOrQuantityAndTheRestIsPlain()
         {
             var map = Generate(typeof(MapRectangular), 1234, Biomes());
