@@ -30,9 +30,8 @@ namespace Hexamap
             // The side is the root of the cell count: 900 cells gives side 30 and _half 15.
             _sidesLength = (int)Math.Sqrt(size);
             _half = (int)Math.Ceiling(_sidesLength / 2f);
-            // Next throws if size/300 is below 2, so size must be at least 600; yields 2 up to
-            // size/300 - 1.
-            var IslasRandom = RandomObject.Next(2, size / 300);
+            // Yields 2 up to size/300 - 1, and 2 below 1200 cells.
+            var IslasRandom = RandomObject.Next(2, Math.Max(2, size / 300));
             var c = new Coords(RandomObject.Next(-_half, _half), RandomObject.Next(-_half, _half));
 
             allocatedCoords.Add(c);

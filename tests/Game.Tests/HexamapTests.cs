@@ -62,6 +62,14 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ASquareCoastMapOfFewerThan600CellsIsGenerated()
+        {
+            var map = Generate(typeof(MapCuadradoCosta), 1, new List<SettingsBiome> { new SettingsBiome("a", "HUMEDO", 300, new List<SettingsLandform>()) });
+
+            Assert.Contains(map.Tiles, t => t.Biome.Name == "HUMEDO");
+        }
+
+        [Fact]
         public void ABiomeWhoseCellsAllTouchTheSeaGetsNoRiver()
         {
             var map = Generate(typeof(MapRectangular), 1, new List<SettingsBiome>
