@@ -234,9 +234,16 @@ namespace Hexamap
                         else { 
                             Debug.Log("Path fail");
                             // A failed tributary still counts toward the quota and its source is
-                            // dropped, so the loop always ends.
+                            // dropped, so the loop always ends; the last one closes the system too.
                             quantityOfRiversToCreate--;
                             sources.Remove(sourceCoordsActual);
+                            if (quantityOfRiversToCreate == 0)
+                            {
+                                hash.Remove(mouthCoordsActual);
+                                hash = hash.Except(Coords.Expand(cost, 1)).ToHashSet();
+                                landform.AddRange(cost);
+                                mouths.Remove(mouthCoordsActual);
+                            }
                         }               
                     }
                 }

@@ -35,6 +35,11 @@ namespace Game.Tests
             return map;
         }
 
+        static List<SettingsBiome> Rivers(int size) => new List<SettingsBiome>
+        {
+            new SettingsBiome("a", "HUMEDO", size, new List<SettingsLandform> { new SettingsLandform(typeof(LandformRiverCoasts), 0, 1, 1) }),
+        };
+
         static string Layout(Map map) =>
             string.Join(";", map.Tiles.Select(t => t.Coords + t.Biome.Name + t.Landform.GetType().Name));
 
@@ -66,18 +71,24 @@ namespace Game.Tests
         {
             var map = Generate(typeof(MapCuadradoCosta), 1, new List<SettingsBiome> { new SettingsBiome("a", "HUMEDO", 300, new List<SettingsLandform>()) });
 
-            Assert.Contains(map.Tiles, t => t.Biome.Name == "HUMEDO");
+            Assert.NotEqual(0, map.Tiles.Count(t => t.Biome.Name == "HUMEDO"));
         }
 
         [Fact]
         public void ABiomeWhoseCellsAllTouchTheSeaGetsNoRiver()
         {
-            var map = Generate(typeof(MapRectangular), 1, new List<SettingsBiome>
-            {
-                new SettingsBiome("a", "HUMEDO", 6, new List<SettingsLandform> { new SettingsLandform(typeof(LandformRiverCoasts), 0, 1, 1) }),
-            });
+            var map = Generate(typeof(MapRectangular), 1, Rivers(6));
 
-            Assert.All(map.Tiles.Where(t => t.Biome.Name == "HUMEDO"), t => Assert.IsType<LandformPlain>(t.Landform));
+            Assert.Equal(6, map.Tiles.Count(t => t.Landform is LandformPlain && t.Biome.Name == "HUMEDO"));
+        }
+
+        [Fact]
+        public void ARiverSystemWhoseLastTributaryFindsNoPathIsKept()
+        {
+            // Seed 1 gives one mouth, two sources and three rivers; the second source cannot be reached.
+            var map = Generate(typeof(MapRectangular), 1, Rivers(60));
+
+            Assert.NotEqual(0, map.Tiles.Count(t => t.Landform is LandformRiverCoasts));
         }
 
         [Fact]
