@@ -712,6 +712,7 @@ public class MapaHielo : Mapa
         // renaming one here means renaming it there too.
         settingsBiomes.Add(new SettingsBiome(System.Guid.NewGuid().ToString(), "HIELO", minimumTileCount / 5 + pExtra, settingsLandforms));
 
+        settingsLandforms = new List<SettingsLandform>();
         settingsLandforms.Add(new SettingsLandform(typeof(LandformMountains), 7, 0, 5));
         settingsLandforms.Add(new SettingsLandform(typeof(LandformForest), 8, 0, 10));
         settingsLandforms.Add(new SettingsLandform(typeof(LandformPlain)));

@@ -8,7 +8,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// The rules the Nilo, Feudal, Maya and Vikingo maps add, on maps drawn for two players.
+    /// The rules the Nilo, Feudal, Maya, Vikingo and Hielo maps add, on maps drawn for two players.
     /// </summary>
     public class ScenarioMapTests : EngineTest
     {
@@ -95,6 +95,14 @@ namespace Game.Tests
             var tiles = UnityEngine.Object.FindObjectOfType<Tilemap>().Cells.ToList();
             Assert.Equal(celdas.Count, tiles.Count);
             Assert.All(tiles, c => Assert.True(celdas.ContainsKey(c)));
+        }
+
+        [Fact]
+        public void HieloIceHasOnlyItsOwnLandforms()
+        {
+            var hielo = Genera(typeof(MapaHielo)).GetMapSettingsForSave().SettingsBiome.Single(b => b.Name == "HIELO");
+
+            Assert.Equal(3, hielo.Landforms.Count);
         }
 
         [Fact]
