@@ -630,26 +630,26 @@ public class MapaTuareg : Mapa
                     switch (u.direccion)
                     {
                         case "NW":
-                            u.animator.SetTrigger("NE");
+                            u.animator.SetTrigger("NW");
                             break;
 
                         case "NE":
-                            u.animator.SetTrigger("E");
+                            u.animator.SetTrigger("NE");
                             break;
 
                         case "E":
-                            u.animator.SetTrigger("SE");
+                            u.animator.SetTrigger("E");
                             break;
 
                         case "SE":
-                            u.animator.SetTrigger("SW");
+                            u.animator.SetTrigger("SE");
                             break;
 
                         case "SW":
-                            u.animator.SetTrigger("W");
+                            u.animator.SetTrigger("SW");
                             break;
                         case "W":
-                            u.animator.SetTrigger("NW");
+                            u.animator.SetTrigger("W");
                             break;
                     }
                 }

@@ -23,6 +23,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AUnitWithNoWayOutTurnsOneStepAndFacesItsNewHeading()
+        {
+            Play(Scenario.Tuareg, 2);
+            var cell = Playable().First();
+            Click(cell);
+            var unit = Object.FindObjectsOfType<Unidad>().First(u => u.bando == Human.bandoJugador);
+            unit.transform.position = Gestor.grid.CellToWorld(cell);
+            unit.direccion = "NW";
+
+            Gestor.mapa.dameNuevaDireccion(unit.gameObject, unit.bando);
+
+            Assert.Equal(("NE", "NE"), (unit.direccion, unit.animator.Triggers.Last()));
+        }
+
+        [Fact]
         public void TheCameraScrollsAndZoomsWithinTheMap()
         {
             Play(Scenario.Hielo, 6);
