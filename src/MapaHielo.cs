@@ -580,28 +580,26 @@ public class MapaHielo : Mapa
                 }
                 if (!reset)
                 {
-                    // When the unit was already circling, the animator trigger sent is one step
-                    // further clockwise than the direction just stored. Only after a reset is the
-                    // stored direction sent unchanged.
+                    // The animator trigger sent is the direction just stored, as after a reset.
                     switch (u.direccion)
                     {
                         case "NW":
-                            u.animator.SetTrigger("NE");
+                            u.animator.SetTrigger("NW");
                             break;
                         case "NE":
-                            u.animator.SetTrigger("E");
+                            u.animator.SetTrigger("NE");
                             break;
                         case "E":
-                            u.animator.SetTrigger("SE");
+                            u.animator.SetTrigger("E");
                             break;
                         case "SE":
-                            u.animator.SetTrigger("SW");
+                            u.animator.SetTrigger("SE");
                             break;
                         case "SW":
-                            u.animator.SetTrigger("W");
+                            u.animator.SetTrigger("SW");
                             break;
                         case "W":
-                            u.animator.SetTrigger("NW");
+                            u.animator.SetTrigger("W");
                             break;
                     }
                 }
