@@ -272,10 +272,9 @@ public class GestorTilesTest : MonoBehaviour
              case 1:
                 Un.animator.SetTrigger("NE");
                  if(o.name.Contains("Carro")) o.transform.rotation=Quaternion.Euler(0,0,15);
-                // On an even row NE is straight up at (0,+1). On an odd row it is (+1,+1), because
-                // Vector3Int.one also adds 1 to z.
+                // On an even row NE is straight up at (0,+1). On an odd row it is (+1,+1).
                 if(Cel.y%2==0)Un.destino=grid.CellToWorld(Cel+Vector3Int.up);
-                else Un.destino=grid.CellToWorld(Cel+Vector3Int.one);
+                else Un.destino=grid.CellToWorld(Cel+new Vector3Int(1,1,0));
                 Un.velocidad = .3f;
             break;
              case 2:
