@@ -304,7 +304,7 @@ public class MapaHielo : Mapa
                     if (coordenadasHex.y % 2 == 0)
                         place = Vector3.Lerp(hexCenter, grid.CellToWorld(coordenadasHex + Vector3Int.up), 0.25f);
                     else
-                        place = Vector3.Lerp(hexCenter, grid.CellToWorld(coordenadasHex + Vector3Int.one), 0.25f);
+                        place = Vector3.Lerp(hexCenter, grid.CellToWorld(coordenadasHex + new Vector3Int(1, 1, 0)), 0.25f);
                     break;
                 case "E":
                     place = Vector3.Lerp(hexCenter, grid.CellToWorld(coordenadasHex + Vector3Int.right), 0.25f);
@@ -551,7 +551,7 @@ public class MapaHielo : Mapa
                         if (coords.y % 2 == 0)
                             u.destino = Vector3.Lerp(hexCenter, grid.CellToWorld(coords + Vector3Int.up), 0.4f);
                         else
-                            u.destino = Vector3.Lerp(hexCenter, grid.CellToWorld(coords + Vector3Int.one), 0.4f);
+                            u.destino = Vector3.Lerp(hexCenter, grid.CellToWorld(coords + new Vector3Int(1, 1, 0)), 0.4f);
                         break;
                     case "E":
                         u.destino = Vector3.Lerp(hexCenter, grid.CellToWorld(coords + Vector3Int.right), 0.4f);
@@ -660,7 +660,7 @@ public class MapaHielo : Mapa
                     if (coords.y % 2 == 0)
                         u.destino = grid.CellToWorld(coords + Vector3Int.up);
                     else
-                        u.destino = grid.CellToWorld(coords + Vector3Int.one);
+                        u.destino = grid.CellToWorld(coords + new Vector3Int(1, 1, 0));
                     break;
                 case "E":
                     u.destino = grid.CellToWorld(coords + Vector3Int.right);

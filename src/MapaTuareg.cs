@@ -262,7 +262,7 @@ public class MapaTuareg : Mapa
                         newCellPosition = Vector3.Lerp(esteHex, grid.CellToWorld(coordenadasHex + new Vector3Int(0, 1, 0)), 0.25f);
 
                     else
-                        newCellPosition = Vector3.Lerp(esteHex, grid.CellToWorld(coordenadasHex + new Vector3Int(1, 1, 1)), 0.25f);
+                        newCellPosition = Vector3.Lerp(esteHex, grid.CellToWorld(coordenadasHex + new Vector3Int(1, 1, 0)), 0.25f);
                     break;
                 case "E":
                     // East and west neighbours are the same on every row, so they need no parity
@@ -587,7 +587,7 @@ public class MapaTuareg : Mapa
                         }
                         else
                         {
-                            u.destino = Vector3.Lerp(esteHex, grid.CellToWorld(hex + new Vector3Int(1, 1, 1)), 0.4f);
+                            u.destino = Vector3.Lerp(esteHex, grid.CellToWorld(hex + new Vector3Int(1, 1, 0)), 0.4f);
                         }
                         break;
 
@@ -725,7 +725,7 @@ public class MapaTuareg : Mapa
                     }
                     else
                     {
-                        u.destino = grid.CellToWorld(hex + new Vector3Int(1, 1, 1));
+                        u.destino = grid.CellToWorld(hex + new Vector3Int(1, 1, 0));
                     }
                     break;
 
