@@ -36,7 +36,8 @@ namespace Game.Tests
             var mapa = Gestor.mapa;
             Assert.Null(Gestor.DameGanador());
 
-            var cell = Playable().First();
+            // A cell whose worth another free cell shares, for the tie below.
+            var cell = Playable().First(c => mapa.GetMapInfoHexesForSave().Keys.Any(f => f != c && mapa.dameBando(f) == 0 && mapa.damePuntos(f) == mapa.damePuntos(c)));
             Click(cell);
             int owned = Gestor.jugadores.Sum(j => j.puntosJugador);
             Assert.Equal(mapa.damePuntos(cell), Human.puntosJugador);
