@@ -596,23 +596,23 @@ public class Gestor : MonoBehaviour, INotifyPropertyChanged
     }
     private void MostrarFinPartida()
     {
-        int casillasEnficeTotal = 0;
+        int maxPuntosBando = 0;
         for (int i = 0; i < numeroJugadores; i++)
         {
             int puntosBando = mapa.damePuntosBando(jugadores[i].bandoJugador);
-            if (puntosBando > casillasEnficeTotal)
-                casillasEnficeTotal = puntosBando;
+            if (puntosBando > maxPuntosBando)
+                maxPuntosBando = puntosBando;
         }
 
         // The screen width in world units is split into (largest score + 2) steps so the longest
         // row fits. Example: orthographic size 5 at 16:9 gives a width of 17.78. With a largest
         // score of 30, that makes steps of about 0.56.
-        float spaceBetweenIcons = (2f * Camera.main.orthographicSize * Screen.width / Screen.height) / (casillasEnficeTotal + 2);
+        float spaceBetweenIcons = (2f * Camera.main.orthographicSize * Screen.width / Screen.height) / (maxPuntosBando + 2);
         var iniX = -Camera.main.orthographicSize * Screen.width / Screen.height;
 
         int[] casillasEnPosesion = new int[numeroJugadores];
-        GameObject[] unidadEnflelum = GameObject.FindGameObjectsWithTag("Unidades");
-        foreach (GameObject item in unidadEnflelum)
+        GameObject[] unidades = GameObject.FindGameObjectsWithTag("Unidades");
+        foreach (GameObject item in unidades)
         {
             var bando = item.GetComponent<Unidad>().bando;
             // Assumes each unit's bando is between 1 and numeroJugadores. Each bando gets its own

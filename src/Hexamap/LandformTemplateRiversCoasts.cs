@@ -52,24 +52,24 @@ namespace Hexamap
             // loop even when spacing rejects most cells.
             while (mouths.Count < MaxQuantity && costa.Any() && attempts < 99)
             {
-                var rearCoords = costa[Map.RandomObject.Next(0, costa.Count)];
-                costa.Remove(rearCoords);
+                var mouthCoords = costa[Map.RandomObject.Next(0, costa.Count)];
+                costa.Remove(mouthCoords);
 
                 var ok = true;
            
                 foreach (var m in mouths)
                 {
-                    if (rearCoords.GetDistanceFromCoords(m) < minDistance)
+                    if (mouthCoords.GetDistanceFromCoords(m) < minDistance)
                     {
-                        Debug.Log("Desembocaduras Descarte randCoords " + rearCoords + " c " + m + " distancia " + rearCoords.GetDistanceFromCoords(m));
-                        Debug.Log(" distancia old " + rearCoords.GetDistanceFromCoordsOld(m));
+                        Debug.Log("Desembocaduras Descarte randCoords " + mouthCoords + " c " + m + " distancia " + mouthCoords.GetDistanceFromCoords(m));
+                        Debug.Log(" distancia old " + mouthCoords.GetDistanceFromCoordsOld(m));
                         ok = false;
                         break;
                     }
                 }
 
                 if (ok)
-                    mouths.Add(rearCoords);
+                    mouths.Add(mouthCoords);
 
                 attempts++;
             }
