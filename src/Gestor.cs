@@ -330,7 +330,7 @@ public class Gestor : MonoBehaviour, INotifyPropertyChanged
                         damecasillaIA(Turno, AccionesTurnoActual, numeroJugadores, jugadores[JugadorActual].colorJugador, jugadores[JugadorActual].bandoJugador, SettingsManager.Instance.CurrentSettings.IALevel, Turno == 0 && JugadorActual == 0);
                     }
                     else if (_estadoIA == 2 &&
-                        (tiempoFinalNoJugador <= 0 || (tiempoFinalNoJugador - 1.5f <= 0 && AccionesTurnoActual == 2)))
+                        (tiempoFinalNoJugador <= 0 || (tiempoFinalNoJugador - 1.5f <= 0 && AccionesTurnoActual == accionesTurno)))
                     {
                         isPlacePreRendered = true;
                         coordenadasHex = _coordenadasIA;
@@ -528,7 +528,7 @@ public class Gestor : MonoBehaviour, INotifyPropertyChanged
             if (Turno == 0)
                 AccionesTurnoActual = mapa.dameCosteTurnoInicial();
             else
-                AccionesTurnoActual = 2;
+                AccionesTurnoActual = accionesTurno;
 
             if (JugadorActual == miJugador)
             {
