@@ -16,7 +16,7 @@ public class NewGameScreen : MenuScreen
     /// </summary>
     public float ScrollFactor { get; set; } = 500;
 
-    // ✅ UI REFERENCES
+    // UI REFERENCES
     private VisualElement _tuaregPanel = null;
     private VisualElement _niloPanel = null;
     private VisualElement _feudalPanel = null;
@@ -32,7 +32,7 @@ public class NewGameScreen : MenuScreen
     private ScrollView _escenarioSelector = null;
     private DropdownField _iaLevelDropdownField = null;
 
-    // ✅ UI ELEMENT NAMES
+    // UI ELEMENT NAMES
     private const string k_PlayersDropDown = "Players__dropDown";
     private const string k_GenerateButton = "Generate__button";
     private const string k_CloseButton = "Close__button";
@@ -46,11 +46,11 @@ public class NewGameScreen : MenuScreen
     private const string k_HieloPanel = "HieloPanel";
     private const string k_IALevelDropdownField = "IALevel__DropdownField";
 
-    // ✅ EVENTS
+    // EVENTS
     public event Action<MapCreationInfo> GenerateClicked;
     public event Action<NivelDificultad> DifficultyChanged;
 
-    // ✅ DATA
+    // DATA
     private Scenario _selectedScenario = Scenario.None;
 
     protected override void Awake()
@@ -89,7 +89,7 @@ public class NewGameScreen : MenuScreen
 
         _iaLevelDropdownField = m_Screen.Q<DropdownField>(k_IALevelDropdownField);
 
-        // ✅ DROPDOWN NIVELES DE IA (LOCALIZADO)
+        // DROPDOWN NIVELES DE IA (LOCALIZADO)
         List<string> enumList = new List<string>();
         // Each difficulty is listed in enum order and shown through its localized text, keyed by
         // the enum name.
@@ -142,7 +142,7 @@ public class NewGameScreen : MenuScreen
         _generateButton?.RegisterCallback<ClickEvent>(GenerateMap);
         _closeButton?.RegisterCallback<ClickEvent>(OnCloseButton);
 
-        // ✅ DIRIGIBLE AL CONTROLADOR
+        // DIRIGIBLE AL CONTROLADOR
         _iaLevelDropdownField
             ?.RegisterValueChangedCallback(OnIALevelChanged);
     }
@@ -185,7 +185,7 @@ public class NewGameScreen : MenuScreen
         }
     }
 
-    // ✅ HANDLER DE CAMBIO DE NIVEL DE IA
+    // HANDLER DE CAMBIO DE NIVEL DE IA
     private void OnIALevelChanged(ChangeEvent<string> evt)
     {
         // Reads the index rather than evt.newValue because the shown text is localized and cannot
