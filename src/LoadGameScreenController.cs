@@ -38,7 +38,7 @@ public class LoadGameScreenController : MonoBehaviour
     {
         // Reference comparison: deleting the save shown in the info panel clears the panel first,
         // so it does not keep describing a deleted game.
-        if ((object)obj == (object)_selectedSaveGame) _loadGameScreen.ResetSelectedGameInfo();
+        if (obj == _selectedSaveGame) _loadGameScreen.ResetSelectedGameInfo();
         SaveGamesManager.Delete(obj);
         _loadGameScreen.ReloadSavedGamesList();
     }
