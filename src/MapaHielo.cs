@@ -784,7 +784,6 @@ public class MapaHielo : Mapa
                 Vector3 pos = grid.CellToWorld(coords);
                 if (pos.y > max)
                     max = pos.y;
-                grid.CellToWorld(coords);
                 if (info.Equals("Hexamap.LandformMountains"))
                 {
                     switch (mapa.RandomObject.Next(0, 4))
@@ -872,7 +871,6 @@ public class MapaHielo : Mapa
                 Vector3 pos = grid.CellToWorld(coords);
                 if (pos.y > max)
                     max = pos.y;
-                grid.CellToWorld(coords);
                 if (info.Equals("Hexamap.LandformMountains"))
                 {
                     switch (mapa.RandomObject.Next(0, 4))

@@ -860,7 +860,6 @@ public class MapaTuareg : Mapa
                 // Tracks the highest world y of any desert tile, which sets the camera bound at
                 // the end.
                 if (posicion.y > maxYCoord) maxYCoord = posicion.y;
-                Vector3 pos = grid.CellToWorld(hex_coord);
                 if (terreno.Equals("Hexamap.LandformMountains"))
                 {
                     // Mountains use weighted art: each of the four mesa tiles has a 2 in 10 chance
