@@ -1077,13 +1077,13 @@ public class MapaHielo : Mapa
                 //Puede haber islas que no sean importantes sobre todo si montañas ha separado el mapa en muchas partes
                 //Si hay menos se rellena parte del mapa con montañas si se puede
                 int main = -1;
-                int mS = -1;
+                int mainSize = -1;
                 for (int i = 0; i < islas.Count; i++)
                 {
-                    if (islas[i].Count > mS)
+                    if (islas[i].Count > mainSize)
                     {
                         main = i;
-                        mS = islas[i].Count;
+                        mainSize = islas[i].Count;
                     }
                 }
                 int sum = 0;
