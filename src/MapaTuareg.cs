@@ -814,11 +814,11 @@ public class MapaTuareg : Mapa
         foreach (SerializableBiome serializableBiome in mapSet.SerializableBiomes)
         {
             forms = new List<SettingsLandform>();
-            // Each saved landform holds a class name, a count, a minimum tile count and a bonus,
+            // Each saved landform holds a type name, a distribution, a quantity and an order,
             // given to SettingsLandform in that order.
-            foreach ((string className, int count, int minimumTileCount, int bonus) a in serializableBiome.SerializableLandForms)
+            foreach ((string type, int distribution, int quantity, int order) a in serializableBiome.SerializableLandForms)
             {
-                forms.Add(new SettingsLandform(Type.GetType(a.className), a.count, a.minimumTileCount, a.bonus));
+                forms.Add(new SettingsLandform(Type.GetType(a.type), a.distribution, a.quantity, a.order));
             }
             biomes.Add(new SettingsBiome(serializableBiome.uuid, serializableBiome.name, serializableBiome.minimumTileCount, forms));
         }
