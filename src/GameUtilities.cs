@@ -19,34 +19,34 @@ public static class GameUtilities
 		// use a shifted palette for players two to six.
 		switch (jugador)
 		{
-			case (int)Jugador.JugadorUno:
+			case Jugador.JugadorUno:
 				// Hue 0 at full saturation and value is pure red, (1, 0, 0).
 				return Color.HSVToRGB(0f / 360, 100f / 100, 100f / 100);
-			case (int)Jugador.JugadorDos:
+			case Jugador.JugadorDos:
                 if (escenario.IsIn(Scenario.Tuareg, Scenario.Nilo))
                 {
                     return Color.HSVToRGB(0.31f, 1f, 1f);
                 }
 				return Color.HSVToRGB(0.07f, 1f, 1f);
-			case (int)Jugador.JugadorTres:
+			case Jugador.JugadorTres:
                 if (escenario.IsIn(Scenario.Tuareg, Scenario.Nilo))
                 {
                     return Color.HSVToRGB(0.46f, 1f, 1f);
                 }
 				return Color.HSVToRGB(0.16f, 1f, 1f);
-			case (int)Jugador.JugadorCuatro:
+			case Jugador.JugadorCuatro:
                 if (escenario.IsIn(Scenario.Tuareg, Scenario.Nilo))
                 {
                     return Color.HSVToRGB(0.61f, 1f, 1f);
                 }
 				return Color.HSVToRGB(0.46f, 1f, 1f);
-			case (int)Jugador.JugadorCinco:
+			case Jugador.JugadorCinco:
                 if (escenario.IsIn(Scenario.Tuareg, Scenario.Nilo))
                 {
                     return Color.HSVToRGB(0.76f, 1f, 1f);
                 }
 				return Color.HSVToRGB(0.61f, 1f, 1f);
-			case (int)Jugador.JugadorSeis:
+			case Jugador.JugadorSeis:
                 if (escenario.IsIn(Scenario.Tuareg, Scenario.Nilo))
                 {
                     return Color.HSVToRGB(0.87f, 1f, 1f);
