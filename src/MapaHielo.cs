@@ -767,8 +767,8 @@ public class MapaHielo : Mapa
         {
             // Converts Hexamap coordinates to tilemap cells. Hexamap X becomes the tilemap row,
             // and Y becomes the column, shifted left by one on odd X rows. For example, Hexamap
-            // (3,5) becomes cell (4,3,0) and (2,5) becomes (5,2,0). The cave placement below repeats the same
-            // conversion, so both must change together.
+            // (3,5) becomes cell (4,3,0) and (2,5) becomes (5,2,0). The cave placement below
+            // repeats the same conversion, so both must change together.
             coords = new Vector3Int((t.Coords.X % 2 == 0) ? t.Coords.Y : t.Coords.Y - 1, t.Coords.X, 0);
             // Landforms are recognised by their full type name, so the strings compared below must
             // match the Hexamap class names exactly.
